@@ -1,0 +1,12 @@
+namespace DilGui
+{
+	/// <summary>
+	/// ShowDialog returns the dialog's DialogResult: true, false or null.
+	/// </summary>
+	public interface IEditCellCalibrationDialog
+	{
+		bool? ShowDialog();
+
+		bool? DialogResult { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace MELSADEX
+{
+    internal enum WaitingState
+    {
+        NotWaiting, 
+        WaitingForSocketResponse,
+        WaitingForCommandLineResponse
+    }
+}

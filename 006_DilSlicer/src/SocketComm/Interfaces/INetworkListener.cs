@@ -1,0 +1,14 @@
+namespace SocketComm.Interfaces
+{
+	public interface INetworkListener
+	{
+		void Start();
+
+		void Stop();
+
+		/// <summary>
+		/// Returns a stream for one accepted client connection.
+		/// </summary>
+		ISocketStream AcceptConnection ();
+	}
+}

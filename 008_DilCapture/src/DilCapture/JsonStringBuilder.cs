@@ -1,0 +1,78 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+
+namespace DilCapture
+{
+    using BRIRIREX.Logger.Interfaces;
+
+    /// <summary>
+    /// Builds one flat JSON object. Each Append adds a key and value, and ToString closes the
+    /// object.
+    /// </summary>
+    class JsonStringBuilder
+    {
+        public class UnsupportedTypeException : Exception
+        {
+            public UnsupportedTypeException(string message) : base(message)
+            {
+
+            }
+        }
+
+        public JsonStringBuilder()
+        {
+            stringBuilder = new StringBuilder("{");
+        }
+
+        public void Append<T>(string key, T data)
+        {
+           
+            // Only strings, integers and float, double or decimal are accepted. Any other type,
+            // bool included, throws before anything is appended.
+            if( typeof(string) != typeof(T) && !IntegerTypes.Contains(typeof(T)) && !RealTypes.Contains(typeof(T)))
+            {
+                throw new UnsupportedTypeException("Unsupporter type: " + typeof(T).ToString());
+            }
+                    
+            if (!init)
+                stringBuilder.Append(",");
+
+
+            stringBuilder.Append("\"");
+            stringBuilder.Append(key);
+            stringBuilder.Append("\":");
+            if (typeof(string) == typeof(T))
+            {
+                stringBuilder.Append("\"" + data + "\"");
+            }
+            else if (IntegerTypes.Contains(typeof(T)))
+            {
+                stringBuilder.Append(String.Format("{0}", data));
+            }
+            else if (RealTypes.Contains(typeof(T)))
+            {
+                // "R" (round-trip) formatting keeps enough digits for a float or double to parse
+                // back to the same value.
+                stringBuilder.Append(String.Format("{0:R}", data));
+            }
+
+            init = false;
+        }
+
+        /// <summary>
+        /// Each call appends another "}", so call this once. A second call ends the text with "}}".
+        /// </summary>
+        public override string ToString()
+        {
+            stringBuilder.Append("}");
+
+            return stringBuilder.ToString();
+        }
+
+        private StringBuilder stringBuilder;
+        private bool init = true;
+        HashSet<Type> RealTypes = new HashSet<Type>() { typeof(Decimal), typeof(float), typeof(double) };
+        HashSet<Type> IntegerTypes = new HashSet<Type>() { typeof(Byte), typeof(SByte), typeof(UInt16), typeof(UInt32), typeof(UInt64), typeof(Int16), typeof(Int32), typeof(Int64) }; 
+    }
+}

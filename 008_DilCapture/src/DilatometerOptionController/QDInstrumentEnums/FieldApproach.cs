@@ -1,0 +1,4 @@
+namespace DilatometerOptionController.QDInstrumentEnums {
+    /// <summary> Magnet approach modes </summary>
+    public enum FieldApproach{Linear,NoOvershoot, Oscillate}
+}

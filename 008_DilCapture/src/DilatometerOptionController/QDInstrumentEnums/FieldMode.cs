@@ -1,0 +1,4 @@
+namespace DilatometerOptionController.QDInstrumentEnums {
+    /// <summary> Magnet Modes </summary>
+    public enum FieldMode{Persistent,Driven}
+}

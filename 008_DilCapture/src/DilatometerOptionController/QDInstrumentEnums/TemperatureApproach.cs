@@ -1,0 +1,4 @@
+namespace DilatometerOptionController.QDInstrumentEnums {
+    /// <summary> Temperature Approach Modes </summary>
+    public enum TemperatureApproach{FastSettle,NoOvershoot}
+}
