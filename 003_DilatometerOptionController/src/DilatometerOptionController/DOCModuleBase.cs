@@ -62,6 +62,7 @@ namespace DilatometerOptionController
             builder.RegisterType<WidgetComm>().As<IWidgetComm>();
             builder.RegisterType<WidgetBuilder>().As<IWidgetBuilder>();
             builder.RegisterType<ToolchainManager>().As<IToolchainManager>().InstancePerLifetimeScope();
+            builder.RegisterType<ToolchainFactory>().As<IToolchainFactory>().WithParameter("_systemPath", systemPath);
 
             builder.RegisterType<WidgetProvider>().As<IWidgetProvider>()
                 .WithParameter("instrumentType", instrumentType);
@@ -85,8 +86,8 @@ namespace DilatometerOptionController
             builder.RegisterType<CellsFolder>().As<ICellsFolder>().WithParameter("basePath", basePath);
             builder.RegisterType<ProbesFolder>().As<IProbesFolder>().WithParameter("basePath", basePath);
             builder.RegisterType<TableInterpolation>().As<ITableInterpolation>();
-            builder.RegisterType<DatfileRecordAccess>().As<IDatfileRecordAccess>();
-            builder.RegisterType<DatafileIndexer>().As<IDatafileIndexer>();
+            builder.RegisterType<DatfileRecordAccess.DatfileRecordAccess>().As<IDatfileRecordAccess>();
+            builder.RegisterType<DatafileIndexer.DatafileIndexer>().As<IDatafileIndexer>();
             builder.RegisterType<DirectoryWrap>().As<IDirectoryWrap>();
             builder.RegisterType<FileWrap>().As<IFileWrap>();
             builder.RegisterType<ProjectRep>().As<IProjectRep>();

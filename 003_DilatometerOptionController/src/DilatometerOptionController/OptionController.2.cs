@@ -2,25 +2,16 @@ using Autofac;
 using Autofac.Features.OwnedInstances;
 using DilatometerOptionController.Hardware;
 using DilatometerOptionController.Records;
-using DilatometerOptionController.SystemInfo;
 using DilatometerOptionController.Toolchains;
 using MELSADEX;
 using MathNet.Numerics;
-using QD;
 using BRIRIREX.FileIO.Interfaces;
-using BRIRIREX.Logger.Application.Interfaces;
 using BRIRIREX.Logger.Interfaces;
-using QD.SSMCmdExecutive;
 using BRIRIREX.Stream.Interfaces;
-using QuantumDesign.QDInstrument;
-using QuantumDesign.QDInstrument.QDInstrumentBase;
-using RemoteServerInterface.SerialAutomation;
-using RemoteServerInterface.SerialAutomation.Commands;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using BRIRIREX.Logger.Interfaces.PublicationInterfaces;
 using DilCapture.Interfaces;
 
 [assembly: CLSCompliant(true)]
@@ -138,19 +129,6 @@ namespace DilatometerOptionController {
         DOCError.ErrorSeverity Severity { get; }
 
         string ToString();
-    }
-
-    internal interface IMeasurementManager {
-        TemperatureLimits TempLimits { get; }
-        MagnetLimits FieldLimits { get; }
-        History ScanHistory { get; }
-
-        bool IsScanRunning();
-        bool CreateScan(DilatometerOptionController.Measurement.MeasureParamsBase parms);
-        Type GetScanType();
-        void EndScan();
-        void AbortScan();
-        DilatometerOptionController.Measurement.MeasureStatus GetStatus();
     }
 
     /// <summary>

@@ -1816,6 +1816,14 @@ namespace DilatometerOptionController
         }
 
         /// <summary>
+        /// The controller applies no temperature smoothing of its own, so there is no type to offer.
+        /// </summary>
+        public IList<string> GetTemperatureSmoothingTypes()
+        {
+            return new List<string>();
+        }
+
+        /// <summary>
         /// Returns null when no scan and no view are running.
         /// </summary>
         public DOCError CanShutdown()

@@ -76,7 +76,7 @@ namespace DilatometerOptionController
             };
             TcpServerChannel remotingChannel = new TcpServerChannel(channelProperties, null);
             ChannelServices.RegisterChannel(remotingChannel, true);
-            RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemoteServerInterface), "RemoteServerInterface", WellKnownObjectMode.SingleCall);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(Remoting.RemoteServerInterface), "RemoteServerInterface", WellKnownObjectMode.SingleCall);
 
 
 

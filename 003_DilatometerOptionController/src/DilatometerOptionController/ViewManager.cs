@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using RemoteServerInterface.HttpServices;
 using DilatometerOptionController.IO.Project;
 using Autofac.Features.Indexed;
 using BRIRIREX.Stream.Interfaces;

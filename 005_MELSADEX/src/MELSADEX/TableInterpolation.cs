@@ -84,5 +84,13 @@ namespace MELSADEX
 
             return yVal;
         }
+
+        /// <summary>
+        /// Frees the native table; the server's ITableInterpolation is disposable.
+        /// </summary>
+        public void Dispose()
+        {
+            DeleteCalTable(this.table_handle);
+        }
     }
 }

@@ -1,13 +1,8 @@
-using CCD;
 using DilCapture.Interfaces;
 using MELSADEX;
-using Instr.Options.Dilatometer.Data;
-using Instr.Options.Dilatometer.Hardware;
 using Newtonsoft.Json;
 using BRIRIREX.Logger.Interfaces;
 using PelroZo.QDInstrument;
-using RemoteServerInterface;
-using RemoteServerInterface.Data;
 using System;
 using System.Collections.Generic;
 using System.Threading;

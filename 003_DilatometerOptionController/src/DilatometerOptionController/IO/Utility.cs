@@ -24,7 +24,7 @@ namespace DilatometerOptionController.IO {
         /// <summary>
         /// Null or empty input gives false. Stops at the first fatal error.
         /// </summary>
-        public static bool HasFatalErrors(IEnumerable<DOCError> errors) {
+        public static bool HasFatalErrors(this IEnumerable<DOCError> errors) {
             var hasFatalError = false;
             if ( errors != null ) {
                 foreach ( var error in errors ) {

@@ -73,7 +73,7 @@ namespace DilatometerOptionController.Measurement {
                 };
 
                 viewManager.ProjectManager.SetViewRecord(viewName, viewrec);
-                viewManager.RunView(viewName, live: true);
+                viewManager.RunView(viewName, true);
             }
 
             widgetComm.SendCommand("AddData {\"event\":\"CONTINUOUS_MEASURE_START\"}");

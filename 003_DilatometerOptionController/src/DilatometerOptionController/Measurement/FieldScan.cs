@@ -164,7 +164,7 @@ namespace DilatometerOptionController.Measurement {
                                 };
                                 viewName = Utility.CreateValidFilename(parms.Name, viewManager.ProjectManager.HasViewRecord, "Field Scan View") ;
                                 viewManager.ProjectManager.SetViewRecord(viewName, viewrec);
-                                viewManager.RunView(viewName, live: true);
+                                viewManager.RunView(viewName, true);
                             }
                             using(var instrument = instrumentProvider.GetNewInstrument()) {
                                 instrument.SetField(parms.Field_SP_Final, parms.Field_Rate, (QuantumDesign.QDInstrument.QDInstrumentBase.FieldApproach) parms.Approach, (QuantumDesign.QDInstrument.QDInstrumentBase.FieldMode) parms.Field_Mode);

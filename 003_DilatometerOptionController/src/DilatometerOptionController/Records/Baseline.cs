@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using DilatometerOptionController.MethodResult;
 
 using BRIRIREX;
 using BRIRIREX.FileIO.Interfaces;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using DilatometerOptionController.MethodResult;
 using Newtonsoft.Json;
 namespace DilatometerOptionController.Records
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
-using DilatometerOptionController.FileIO;
+using FileIO;
 using Newtonsoft.Json;
 
 namespace DilatometerOptionController.Records

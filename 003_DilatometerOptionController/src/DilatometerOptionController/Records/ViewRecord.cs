@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using DilatometerOptionController.Analysis;
 using DilatometerOptionController.Attributes;
 using DilatometerOptionController.Toolchains;
 using Newtonsoft.Json;

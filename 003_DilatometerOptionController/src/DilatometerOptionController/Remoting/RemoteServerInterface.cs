@@ -408,7 +408,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateScanHParams(String dictOfParams)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
             DOCError derror;
             try
             {
@@ -456,7 +456,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateContinuousScanParams(String dictOfParams)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
             DOCError derror;
             try
             {
@@ -794,7 +794,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateViewProperties(string dictionaryOfViewProps)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
 
             try
             {
@@ -922,7 +922,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateCalcCellConstParams(string dictionaryOfCellConstParmas)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
             try
             {
                 var cellConstParms = JsonConvert.DeserializeObject<CellConstGenParams>(dictionaryOfCellConstParmas);

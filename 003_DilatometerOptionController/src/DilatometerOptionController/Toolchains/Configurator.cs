@@ -72,7 +72,7 @@ namespace DilatometerOptionController.Toolchains
         public static string GetSlicerConfiguration(IProjectManager projectManager, string viewName, string cellCalID, List<string> regionIDs, double offset, OffsetMode offsetMode, string streamStartRegionID = null, string refTableName = null, string baseTableName = null, string compTableName = null)
         {
             var scanRegions = new JArray();
-            var cellCal = projectManager.OptionIO.cellsFolder.GetRecord<CellCalibration>(cellCalID);
+            var cellCal = projectManager.OptionIO.cellsFolder.GetRecord(cellCalID);
             // double.MaxValue stands for "no stream": every region ends before it, so each region
             // keeps its scan_end.
             var streamStart = double.MaxValue;

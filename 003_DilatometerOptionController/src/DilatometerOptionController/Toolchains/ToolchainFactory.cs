@@ -449,7 +449,7 @@ namespace DilatometerOptionController.Toolchains
 
         /// <summary>
         /// A merged view is one widget with several inputs. It runs continuous when streaming and
-        /// finite otherwise.
+        /// one-shot otherwise.
         /// </summary>
         private IToolchain CreateMergedViewToolchain(ViewRecord viewRecord, bool stream)
         {
@@ -486,7 +486,7 @@ namespace DilatometerOptionController.Toolchains
                 fileList,
                 Path.Combine(viewPath, "merged.dat"),
                 "merge.cfg",
-                stream ? WidgetUseMode.continuous : WidgetUseMode.finite));
+                stream ? WidgetUseMode.continuous : WidgetUseMode.one_shot));
 
             return toolchain;
         }

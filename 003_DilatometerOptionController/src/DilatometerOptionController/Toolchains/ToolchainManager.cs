@@ -1,5 +1,4 @@
 using System;
-using QD;
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

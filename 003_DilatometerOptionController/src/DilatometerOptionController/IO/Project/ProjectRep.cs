@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using DilatometerOptionController.MethodResult;
 using DilatometerOptionController.Records;
 using MELSADEX;
 using BRIRIREX;
-using BRIRIREX.DataIO.Records;
 using BRIRIREX.FileIO.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
