@@ -60,20 +60,20 @@ namespace GenericFilter
 
 				if (fileLength > posWas)
 				{
-					// Lines must end in CRLF. The scan steps back from the chunk end to the last
-					// '\r' and keeps everything through its '\n'. Example: with posWas 0, the 6
-					// bytes "ab\r\ncd" stop the scan after the '\r' at 2. toRead becomes 4, so
-					// "ab\r\n" is returned and "cd" waits.
+					// The scan steps back from the chunk's last byte to the last '\n', which ends
+					// both CRLF and LF lines, and keeps everything through it. Example: with
+					// posWas 0, the 6 bytes "ab\r\ncd" stop at the '\n' at 3, so "ab\r\n" is
+					// returned and "cd" waits. With no complete line yet, nothing is returned.
 					long toRead = fileLength - posWas > maxChunkSize ? maxChunkSize : (fileLength - posWas);
-					var start = posWas + toRead;
-					fs.Seek(start, SeekOrigin.Current);
-					int c;
-					while ((c = fs.ReadByte()) != '\r') //seek read backwards until crlf
+					fs.Seek(posWas + toRead - 1, SeekOrigin.Begin);
+					while (fs.ReadByte() != '\n')
 					{
-						fs.Seek(-2, SeekOrigin.Current); 
+						if (fs.Position - 2 < posWas)
+							return null;
+						fs.Seek(-2, SeekOrigin.Current);
 					}
-					toRead -= ((start - fs.Position) - 1); //don't include that last crlf byte pair
-					
+					toRead = fs.Position - posWas;
+
 					var read = new byte[toRead];
 					fs.Position = posWas;
 					fs.Read(read, 0, (int)toRead);

@@ -559,14 +559,12 @@ namespace GenericFilter
 
 
         /// <summary>
-        /// Maps an output name back to its input position by searching outColumn. The name must
-        /// belong to some output; otherwise the index is -1 and the list indexer throws.
+        /// Maps an input column name to its position in the input row. The name must be an input
+        /// header; otherwise the index is -1 and the list indexer throws.
         /// </summary>
         private int GetInputDataFileColumnIndex( string columnName )
         {
-            var i = _outColumns.FindIndex( x => x.outColumn == columnName );
-
-            return _outColumns[i].dataFileColumnIndex;
+            return _inFileReader.GetDataColumnHeaderList().IndexOf( columnName );
         }
 
 
@@ -590,9 +588,9 @@ namespace GenericFilter
             foreach (var outDef in _outColumns)
             {
                 var i = _outColumns.FindIndex(x => x.outColumn == outDef.outColumn);
-                if (dataList.Count > i && dataList[GetInputDataFileColumnIndex(outDef.outColumn)] != null)
+                if (dataList.Count > i && dataList[GetInputDataFileColumnIndex(outDef.inColumn)] != null)
                 {
-                    outDataFieldList.Add( dataList[GetInputDataFileColumnIndex(outDef.outColumn)] );
+                    outDataFieldList.Add( dataList[GetInputDataFileColumnIndex(outDef.inColumn)] );
                 }
                 else
                 {

@@ -338,6 +338,7 @@ namespace GenericFilter
                             // bottom.
                             if (!File.Exists(inputFile))
                             {                                
+                                Thread.Sleep(50);
                                 continue;
                             }
 
@@ -346,7 +347,7 @@ namespace GenericFilter
                             pipeLineStatus = _theFilter.ProcessNewData() ? PipeLineStatus.lagging : PipeLineStatus.tracking;
 
                             if (pipeLineStatus == PipeLineStatus.tracking)
-                                Thread.Sleep(1000);  // sleep for 1 second 
+                                Thread.Sleep(50);  // short, so commands are answered within the server's 300 ms
                         }
                         else // in one-shot mode we just run once then quit
                         {
@@ -355,7 +356,7 @@ namespace GenericFilter
                                 // One-shot mode keeps looping while ProcessNewData returns true
                                 // and quits on the first false.
                                 doQuit = !_theFilter.ProcessNewData();
-                                pipeLineStatus = doQuit ? PipeLineStatus.lagging : PipeLineStatus.complete;
+                                pipeLineStatus = doQuit ? PipeLineStatus.complete : PipeLineStatus.lagging;
                             }
                             else
                             {

@@ -1,15 +1,14 @@
 namespace DilSlicer
 {    
     /// <summary>
-    /// Value type holding boxed X and Y. Copies share the referenced objects, and
-    /// default(CalTblRec) has both fields null.
+    /// Value type holding X and Y; default(CalTblRec) has both at zero.
     /// </summary>
     public struct CalTblRec
     {
-        public object X;
-        public object Y;
+        public double X;
+        public double Y;
 
-        public CalTblRec(object inX, object inY)
+        public CalTblRec(double inX, double inY)
         {
             X = inX;
             Y = inY;

@@ -18,9 +18,9 @@ namespace DilSlicer
 
         public double YMax { get; private set; }
 
-        public InterpTable(string scheme = "linear")
+        public InterpTable(string method = "linear")
         {
-            _scheme = scheme;
+            _scheme = method;
             DataTable = new List<CalTblRec>();
             SetDefaultMinMaxForXandY();
         }

@@ -31,6 +31,7 @@ namespace DilSlicer
 		    #region properties
 		    public double Time
 		    {
+			    get { return time; }
 			    set { time = value; }
 		    }
 

@@ -279,11 +279,11 @@ namespace DilSlicer
                         // Ensure that the input file exists before processing attempting to read
                         if (File.Exists(inputFile))
                         {
-                            // A true result means new data was sliced (locked). A false result
+                            // A true result means new data was sliced (lagging). A false result
                             // means nothing new arrived yet (tracking).
                             if (_theDilSlicer.ProcessNewData())
                             {
-                                pipeLineStatus = PipeLineStatus.locked;
+                                pipeLineStatus = PipeLineStatus.lagging;
                             }
                             else
                             {
@@ -296,6 +296,7 @@ namespace DilSlicer
                         {
                             // In continuous mode a missing input file is not an end condition, so
                             // the loop keeps polling until the file appears.
+                            Thread.Sleep(50);
                             continue;
                         }
                     }
@@ -312,7 +313,7 @@ namespace DilSlicer
                             {
                                 _theDilSlicer.FlushRemainingLinesForOneShot();
                             }
-                            pipeLineStatus = complete ? PipeLineStatus.locked : PipeLineStatus.complete;
+                            pipeLineStatus = complete ? PipeLineStatus.complete : PipeLineStatus.lagging;
                         }
                         else
                         {

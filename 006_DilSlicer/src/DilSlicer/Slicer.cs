@@ -6,7 +6,6 @@ using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BRIRIREX.Logger.Interfaces;
-using IConfiguration = DilSlicer.Interfaces.IConfiguration;
 
 namespace DilSlicer
 {
@@ -16,6 +15,8 @@ namespace DilSlicer
         private readonly IInputFileReader _inputFileReader;
         private readonly IOutputFileWriter _outputFileWriter;
         private readonly List<OutputDataRow> _outputDataRowList;
+        // Scan headers wait here until the rows before them are written, so they stay in time order.
+        private readonly List<Tuple<double, Dictionary<string, string>>> _pendingScanHeaders = new List<Tuple<double, Dictionary<string, string>>>();
         private readonly IInfoLogger _errorLogger;
 
         private IInterpTable cycle_count;
@@ -153,6 +154,7 @@ namespace DilSlicer
 
             foreach (var row in _outputDataRowList)
             {
+                WritePendingScanHeaders(row.Time, stringBuilder);
                 stringBuilder.AppendLine(row.OutputRowToString());
             }
 
@@ -163,6 +165,17 @@ namespace DilSlicer
             // The list is cleared only after a successful write. If the write throws, the rows
             // stay buffered and are written on a later call.
             _outputDataRowList.Clear();
+        }
+
+        private void WritePendingScanHeaders(double upToTime, StringBuilder rowsBefore)
+        {
+            while (_pendingScanHeaders.Count > 0 && _pendingScanHeaders[0].Item1 <= upToTime)
+            {
+                _outputFileWriter.WriteOutputDataToFile(rowsBefore.ToString());
+                rowsBefore.Clear();
+                _outputFileWriter.WriteScanHeader(_pendingScanHeaders[0].Item2, _pendingScanHeaders[0].Item1);
+                _pendingScanHeaders.RemoveAt(0);
+            }
         }
 
         private void ProcessLineOfData(string dataLine)
@@ -231,11 +244,11 @@ namespace DilSlicer
                     isDataInScanRange = true;
 
                     // Each scan's header is written once, stamped with the time of its first
-                    // in-range line.
+                    // in-range line, ahead of the first row at or after that time.
                     if (scan.HeaderHasBeenOutput == false)
                     {
                         //Write the scan header once
-                        _outputFileWriter.WriteScanHeader(scan.ScanHeader, timeStamp);
+                        _pendingScanHeaders.Add(Tuple.Create(timeStamp, scan.ScanHeader));
 
                         scan.HeaderHasBeenOutput = true;
                     }
@@ -379,8 +392,8 @@ namespace DilSlicer
             // cycle-count and rate checks below read samples by position around it.
             var i = tap_imbal.IndexOf(outTime);
 
-            // Need: one previous and one after sample for each set of buffers
-            var dataPrevious = i > 0 && tap_imbal.XMin <= (outTime - _timePad);
+            // Need: two previous and one after sample for each set of buffers (the tap check reads i-2)
+            var dataPrevious = i > 1 && tap_imbal.XMin <= (outTime - _timePad);
             var dataFollowing = i < tap_imbal.Count - 1 && tap_imbal.XMax >= (outTime + _timePad);
             
             // No more samples earlier than outTime can arrive, so a time without enough history is
@@ -553,8 +566,8 @@ namespace DilSlicer
 
                 var i = tap_imbal.IndexOf(outTime);
 
-                // Need: one previous and one after sample for each set of buffers
-                var dataPrevious = i > 0 && tap_imbal.XMin <= (outTime - _timePad);
+                // Need: two previous and one after sample for each set of buffers (the tap check reads i-2)
+                var dataPrevious = i > 1 && tap_imbal.XMin <= (outTime - _timePad);
                 var dataFollowing = (i < tap_imbal.Count - 1) && tap_imbal.XMax >= (outTime + _timePad);
 
                 if (!dataPrevious)
@@ -581,6 +594,7 @@ namespace DilSlicer
             }
 
             OutputDataLinesToFile();
+            WritePendingScanHeaders(double.MaxValue, new StringBuilder());
         }
 
         /// <summary>

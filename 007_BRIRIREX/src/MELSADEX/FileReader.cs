@@ -7,7 +7,7 @@ namespace MELSADEX
 {
     /// <summary>
     /// Each GetDataList call returns the lines added since the previous call, at most maxChunkSize
-    /// bytes and cut back to a carriage return. FileShare.ReadWrite lets the file be read while
+    /// bytes and cut back to a line feed. FileShare.ReadWrite lets the file be read while
     /// another process is writing it.
     /// </summary>
     class FileReader : IFileReader
@@ -53,18 +53,17 @@ namespace MELSADEX
                 {
                     long len = ((fileMax - posWas) > maxChunkSize) ? maxChunkSize : (fileMax - posWas);
                     long posSec = posWas + len;
-                    // The stream starts at 0, so this lands on posSec. The loop below then steps
-                    // back one byte at a time (read 1, seek -2) until it reads a CR.
-                    fs.Seek(posSec, SeekOrigin.Current);
-
-                    int readVal;
-                    while((readVal = fs.ReadByte()) != 13)
+                    // Step back from the chunk's last byte to the last LF, which ends both CRLF
+                    // and LF lines; with no complete line yet there is nothing to return.
+                    fs.Seek(posSec - 1, SeekOrigin.Begin);
+                    while (fs.ReadByte() != 10)
+                    {
+                        if (fs.Position - 2 < posWas)
+                            return null;
                         fs.Seek(-2, SeekOrigin.Current);
+                    }
 
-                    // Example: posWas 0 and len 100 give posSec 100. If the CR is at byte 89,
-                    // Position is 90, and len becomes 100 - (100 - 90 - 1) = 91. The chunk ends
-                    // after the byte following the CR, which is the LF when lines end in CRLF.
-                    len -= (posSec - fs.Position - 1);
+                    len = fs.Position - posWas;
                     byte[] newBuf = new byte[len];
                     fs.Position = posWas;
                     fs.Read(newBuf, 0, (int)len);

@@ -148,7 +148,9 @@ namespace SocketComm
 			{
 				ISocketStream stm = listener.AcceptConnection();
 				
-				Console.WriteLine("Connected: {0}", stm.RemoteEndPointStr);
+				// Read at accept time: after a reset from the peer the remote end point is gone.
+				string remoteEndPoint = stm.RemoteEndPointStr;
+				Console.WriteLine("Connected: {0}", remoteEndPoint);
 				
 				try
 				{
@@ -181,7 +183,7 @@ namespace SocketComm
 					Console.WriteLine(e.Message);
 				}
 				
-				Console.WriteLine("Disconnected: {0}", stm.RemoteEndPointStr);
+				Console.WriteLine("Disconnected: {0}", remoteEndPoint);
 				
 				stm.CloseSocket();
 			}

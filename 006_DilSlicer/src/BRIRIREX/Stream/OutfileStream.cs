@@ -39,6 +39,8 @@ namespace BRIRIREX.Stream
 			// With a null writer, both WriteLine and Dispose do nothing.
 			theWriter?.WriteLine(outline);
 		}
+
+		public void Write(string data) { theWriter?.Write(data); }
 		#endregion
 		#region disposablepattern
 		/// <summary>

@@ -11,12 +11,14 @@ namespace BRIRIREX.Logger
     class InfoLogger : IInfoLogger
     {
         private bool consoleOut;
+        private bool stdErrOut;
         private readonly BlockingCollection<string> logOut;
         private readonly ITimestampProvider timeProvider;
         private readonly IOutstreamProvider outstreamProvider;
 
-        public InfoLogger(ITimestampProvider aTimeProvider, IOutstreamProvider osProvider, bool outputToConsole = true)
+        public InfoLogger(ITimestampProvider aTimeProvider, IOutstreamProvider osProvider, bool outputToConsole = true, bool outputToStdErr = false)
         {
+            stdErrOut = outputToStdErr;
             logOut = new BlockingCollection<string>();
             timeProvider = aTimeProvider;
             outstreamProvider = osProvider;
@@ -41,6 +43,8 @@ namespace BRIRIREX.Logger
                         {
                             if (consoleOut)
                                 Console.WriteLine(outData);
+                            if (stdErrOut)
+                                Console.Error.WriteLine(outData);
                             // With a null stream, lines are still removed from the queue, and they
                             // appear only on the console or nowhere if consoleOut is false.
                             if (outstream != null)
