@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Dilatometer.Tests
+{
+    public class FilterAndSlicerTests
+    {
+        static string[] DataRows(string datFile)
+        {
+            var lines = File.ReadAllLines(datFile);
+            return lines.Skip(System.Array.IndexOf(lines, "[Data]") + 2).ToArray();
+        }
+
+        [Fact]
+        public void MVFilterOneShotWritesMeanMedianAndRate()
+        {
+            var dir = Programs.NewWorkDir();
+            var lines = new List<string> { "[Header]", "DATATYPE,TIME,1", "DATATYPE,COMMENT,2", "[Data]", "Time Stamp (sec),Comment,Temp (K),Dil (ppm)" };
+            for (var i = 0; i <= 40; i++)
+                lines.Add((1000 + i * 0.5) + ",," + (300 + 0.1 * i) + "," + (10 + i % 3));
+            File.WriteAllLines(Path.Combine(dir, "in.dat"), lines);
+            File.WriteAllText(Path.Combine(dir, "f.cfg"), "{\"params\":{\"output_interval_sec\":5},\"outputs\":[" +
+                "{\"out\":\"Temp (K)\",\"filter\":\"mean\"},{\"out\":\"Dil median\",\"in\":\"Dil (ppm)\",\"filter\":\"median\"}," +
+                "{\"out\":\"Temp Rate (K/sec)\",\"in\":\"Temp (K)\",\"filter\":\"rate\"}]}");
+
+            Assert.Equal(0, Programs.Run("MVFilter.exe", "-c=f.cfg -i=in.dat -o=out.dat -d=dump.txt -e=err.txt -m=one-shot -noPrompt", dir));
+
+            var output = File.ReadAllLines(Path.Combine(dir, "out.dat"));
+            Assert.Contains("Time Stamp (sec),Comment,Temp (K),Dil median,Temp Rate (K/sec)", output);
+            Assert.Equal(new[] { "1002.5,,300.5,11,0.2", "1007.5,,301.5,11,0.2", "1012.5,,302.5,11,0.2", "1017.5,,303.5,11,0.2" },
+                DataRows(Path.Combine(dir, "out.dat")));
+        }
+
+        [Fact]
+        public void DilSlicerOneShotWritesRowsAndScanHeadersInTimeOrder()
+        {
+            var dir = Programs.NewWorkDir();
+            var records = new List<string>();
+            for (var i = 0; i <= 80; i++)
+            {
+                var t = 1000 + i * 0.5;
+                // A gap in the bridge data: the slicer must go on after it.
+                if (i < 50 || i > 60)
+                    records.Add("{\"time\":" + t + ",\"cycle_count\":" + (100 + i) + ",\"tap_imbal\":3,\"coarse_imbal\":0.5,\"fine_imbal\":" + (0.001 * i) + ",\"loop_imbal\":0,\"th_res\":" + (1000 + i) + "}");
+                if (i % 2 == 0)
+                    records.Add("{\"time\":" + (t + 0.1) + ",\"sys_temp\":" + (300 + 0.1 * i) + ",\"temperature_status\":1,\"chamber_status\":2,\"chamber_pressure\":5,\"field_status\":1,\"field\":" + (10 * i) + ",\"mode\":1}");
+            }
+            File.WriteAllLines(Path.Combine(dir, "data.sjson"), records);
+            File.WriteAllText(Path.Combine(dir, "slicer.cfg"), "{\"view_name\":\"raw\",\"scans\":[" +
+                "{\"scan_start\":1005,\"scan_end\":1020,\"scan_header\":{\"cell_constant\":\"1.5\"}}," +
+                "{\"scan_start\":1020.5,\"scan_end\":1040,\"scan_header\":{\"cell_constant\":\"1.6\"}}],\"run_config\":{\"time_pad\":5}}");
+
+            Assert.Equal(0, Programs.Run("DilSlicer.exe", "-c=slicer.cfg -i=data.sjson -o=sliced.dat -d=dump.txt -e=err.txt -m=one-shot -noPrompt", dir));
+
+            var rows = DataRows(Path.Combine(dir, "sliced.dat"));
+            // Scan 1: rows 1010..1020 after its header; then scan 2's header; rows after the gap.
+            Assert.Equal("1005,BEGIN:PARAMS", rows[0]);
+            Assert.Equal("1010,,301.98,198,5,1,1,2,120,1020,2,20,3.52,0.002,3,0.5,0.02,0", rows[3].Replace("0.00199999999999978", "0.002"));
+            Assert.Equal("1020,", rows[23].Substring(0, 5));
+            Assert.Equal("1020.5,BEGIN:PARAMS", rows[24]);
+            Assert.True(rows.Skip(27).Count(r => r.StartsWith("103")) > 5);
+        }
+
+        [Theory]
+        [InlineData("MVFilter.exe", 33201, "{\"params\":{},\"outputs\":[{\"out\":\"v\",\"filter\":\"mean\",\"time_range\":2}]}")]
+        [InlineData("DilSlicer.exe", 33202, "{\"view_name\":\"v\",\"scans\":[{\"scan_header\":{}}],\"run_config\":{\"time_pad\":5}}")]
+        public void ContinuousProgramAnswersResetClientsAndEndsOnAbort(string exe, int port, string config)
+        {
+            var dir = Programs.NewWorkDir();
+            File.WriteAllText(Path.Combine(dir, "x.cfg"), config);
+            using (var process = Programs.Start(exe, "-port=" + port + " -c=x.cfg -i=in.dat -o=out.dat -d=dump.txt -e=err.txt -m=continuous -noPrompt", dir))
+            {
+                Assert.Contains("\"pipeline_status\" : \"starting_up\"", Programs.Command(port, "GetStatus", 20));
+                Assert.Equal("Paused", Programs.Command(port, "Pause"));
+                Assert.Contains("\"paused\"", Programs.Command(port, "GetStatus"));
+                Assert.Equal("Resume", Programs.Command(port, "Resume"));
+                Assert.Equal("Aborting", Programs.Command(port, "Abort"));
+                Assert.True(process.WaitForExit(10000));
+            }
+        }
+    }
+}
