@@ -69,7 +69,7 @@ namespace DilatometerOptionController.Hardware
         /// </summary>
         public void InitModule(AcquisitionMode mode)
         {
-            canBus.SetOperational(node);
+            canBus.SetOperational((byte)node);
             
             try
             {
