@@ -40,7 +40,8 @@ namespace DilatometerCOMAdapter
         /// </summary>
         public COM_RemotingAdapter() {
             if (!initialized) {
-                ChannelServices.RegisterChannel(new TcpClientChannel("COM", null), true);
+                // Mono cannot secure a tcp channel; elsewhere the channel stays secured.
+                ChannelServices.RegisterChannel(new TcpClientChannel("COM", null), Type.GetType("Mono.Runtime") == null);
                 try {
                     // GetObject builds a transparent proxy without contacting the server, so an
                     // unreachable server does not fail here; it shows up on the first forwarded
@@ -84,7 +85,7 @@ namespace DilatometerCOMAdapter
         }
 
         public string GetCurrentSampleCellPath() {
-            return COM_RemotingAdapter.controller.GetCurrentCellCalibrationPath();
+            return COM_RemotingAdapter.controller.GetCurrentSampleCellPath();
         }
 
         public string ValidateSampleCellProperties(string dictionaryOfFieldValues) {
@@ -280,7 +281,7 @@ namespace DilatometerCOMAdapter
         }
 
         public string GetListOfCellCalibrations(string listOFRegionPaths) {
-            return COM_RemotingAdapter.controller.GetListOfProbeCalibrations(listOFRegionPaths);
+            return COM_RemotingAdapter.controller.GetListOfCellCalibrations(listOFRegionPaths);
         }
 
         public string GetCellCalibration(string cellCalibrationPath) {
