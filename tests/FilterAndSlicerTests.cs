@@ -71,6 +71,7 @@ namespace Dilatometer.Tests
             var dir = Programs.NewWorkDir();
             File.WriteAllText(Path.Combine(dir, "x.cfg"), config);
             using (var process = Programs.Start(exe, "-port=" + port + " -c=x.cfg -i=in.dat -o=out.dat -d=dump.txt -e=err.txt -m=continuous -noPrompt", dir))
+            try
             {
                 Assert.Contains("\"pipeline_status\" : \"starting_up\"", Programs.Command(port, "GetStatus", 20));
                 Assert.Equal("Paused", Programs.Command(port, "Pause"));
@@ -78,6 +79,10 @@ namespace Dilatometer.Tests
                 Assert.Equal("Resume", Programs.Command(port, "Resume"));
                 Assert.Equal("Aborting", Programs.Command(port, "Abort"));
                 Assert.True(process.WaitForExit(10000));
+            }
+            finally
+            {
+                if (!process.HasExited) process.Kill();
             }
         }
     }
