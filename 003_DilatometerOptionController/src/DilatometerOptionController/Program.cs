@@ -75,7 +75,8 @@ namespace DilatometerOptionController
                 { "rejectRemoteRequests", true }
             };
             TcpServerChannel remotingChannel = new TcpServerChannel(channelProperties, null);
-            ChannelServices.RegisterChannel(remotingChannel, true);
+            // Mono cannot secure a tcp channel; elsewhere the channel stays secured.
+            ChannelServices.RegisterChannel(remotingChannel, Type.GetType("Mono.Runtime") == null);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(Remoting.RemoteServerInterface), "RemoteServerInterface", WellKnownObjectMode.SingleCall);
 
 

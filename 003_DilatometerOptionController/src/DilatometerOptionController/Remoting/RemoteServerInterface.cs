@@ -20,7 +20,9 @@ namespace DilatometerOptionController.Remoting
     /// reply instead of an exception. Methods without a try block do not follow this rule: anything
     /// thrown there reaches the caller and is not logged.
     /// </summary>
-    internal class RemoteServerInterface : MarshalByRefObject, IRemoteServerInterface, IDisposable
+    // Not IDisposable: Mono disposes each SingleCall object after its call, and Dispose disconnects
+    // the service, so no later call would find it.
+    internal class RemoteServerInterface : MarshalByRefObject, IRemoteServerInterface
     {
         #region Fields
         /// <summary>
