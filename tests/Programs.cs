@@ -39,6 +39,8 @@ namespace Dilatometer.Tests
                 RedirectStandardInput = true
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // Each run gets its own simulated instrument (stubs/QDInstrument keeps its state there).
+            info.EnvironmentVariables["QDINSTRUMENT_STATE"] = Path.Combine(workDir, "QDInstrument.state");
             var process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { };
             process.ErrorDataReceived += (s, e) => { };

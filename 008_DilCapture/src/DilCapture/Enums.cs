@@ -28,10 +28,4 @@ namespace DilCapture
     /// </summary>
     [Flags] public enum WriteTrigger { Time = 1, TimeFull = 2, DataChanged = 4, Always = 8 };
     [Flags] public enum ReadTrigger { Time = 1, Always = 4 };
-
-    /// <summary>
-    /// A float plus a UInt16 with no padding: 6 bytes.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, Pack = 1)] //Must be packed to conform element size to pdo element size
-    struct FieldPDOData { public float field; public UInt16 state; } //3+ Field state from instrument pushed pdo    
 }
