@@ -558,7 +558,7 @@ namespace DilCapture
             Console.WriteLine("  A, Abort");
             Console.WriteLine("  P, Pause");
             Console.WriteLine("  R, Resume");
-            Console.WriteLine("  S, GetStatus");
+            Console.WriteLine("  G, GetStatus");
         }
     }
 }
