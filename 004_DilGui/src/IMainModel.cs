@@ -16,7 +16,7 @@ using DilGui.View.Sequences;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using RemoteServerInterface;
-using SequenceManager;
+using MeasurementType = DilGui.SequenceManager.MeasurementType;
 
 namespace DilGui
 {

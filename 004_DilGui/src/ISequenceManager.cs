@@ -1,5 +1,5 @@
 using DilGui.Model.DataContainers;
-using SequenceManager;
+using MeasurementType = DilGui.SequenceManager.MeasurementType;
 
 namespace DilGui
 {

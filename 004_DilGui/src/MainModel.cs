@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Linq;
 using Microsoft.VisualBasic;
-using SequenceManager;
+using MeasurementType = DilGui.SequenceManager.MeasurementType;
 
 using RemoteServerInterface;
 using DilGui.Model.DataContainers;

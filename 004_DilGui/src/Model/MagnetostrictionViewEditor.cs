@@ -1,4 +1,3 @@
-using DilGui.Model.DialogEditors.BaseForViewAndBaselineEditors;
 using System.Collections.ObjectModel;
 
 namespace DilGui.Model

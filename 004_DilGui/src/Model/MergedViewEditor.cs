@@ -6,11 +6,6 @@ using System.ComponentModel;
 
 namespace DilGui.Model
 {
-    public interface IMergeViewDialog
-    {
-        bool? DialogResult { get; set; }
-    }
-
     /// <summary>
     /// One row in the merge dialog. ViewPath, not ViewName, is what ties a row to a saved merge
     /// entry.

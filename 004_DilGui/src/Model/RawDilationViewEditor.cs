@@ -5,11 +5,6 @@ using System.ComponentModel;
 
 namespace DilGui.Model
 {
-    public interface IRawDilationViewDialog
-    {
-        bool? DialogResult { get; set; }
-    }
-
     /// <summary>
     /// Dialog model for a raw dilation view: chosen regions, stream start point, offset and
     /// cell/probe calibration files.

@@ -2,11 +2,6 @@ using DilGui.Model.DialogEditors;
 
 namespace DilGui.Model
 {
-    public interface IRunThermalExpansionMeasurementDialog
-    {
-        bool? DialogResult { get; set; }
-    }
-
     /// <summary>
     /// Dialog model for starting a temperature scan with parameters edited from the server
     /// defaults.

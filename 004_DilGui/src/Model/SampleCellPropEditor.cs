@@ -3,11 +3,6 @@ using System.Collections.ObjectModel;
 
 namespace DilGui.Model
 {
-    public interface INewSampleAndCellPropertiesDialog
-    {
-        bool? DialogResult { get; set; }
-    }
-
     /// <summary>
     /// Dialog model for creating or editing sample and cell properties. IsValid gates saving in the
     /// view.

@@ -14,6 +14,7 @@ namespace DilGui.ViewModel
         public enum ProjectTreeItemType
         {
             Header,
+            ProjectTreeHeader = Header,
             SampleCellProperty,
             MeasurementScan,
             BaselineTable,
