@@ -137,7 +137,8 @@ namespace DilGui
 			// Passing true for ensureSecurity asks for a secured channel, and the controller's
 			// server channel has to accept that. Registering a channel of the same name twice
 			// throws, so Shutdown unregisters before anything registers again.
-			ChannelServices.RegisterChannel(this._channel, true);
+			// Mono refuses a secured tcp channel, so there it is registered unsecured.
+			ChannelServices.RegisterChannel(this._channel, Type.GetType("Mono.Runtime") == null);
         }
 
         /// <summary>
