@@ -16,7 +16,7 @@ namespace DilGui
     /// a JSON string, null or "". Getters built on Find serialize an unknown path as the JSON text
     /// "null", while the two calibration getters throw ArgumentException instead.
     /// </summary>
-    class FakeRemoteServiceInterface : IRemoteServerInterface
+    class FakeRemoteServiceInterface : MarshalByRefObject, IRemoteServerInterface
     {
         private List<SampleCellPropContainer> _sampleAndCellContainerList;
         private String _currentProjPath = @"C:\Dalberel\Data\Projects\My First Project";
@@ -65,7 +65,8 @@ namespace DilGui
         public FakeRemoteServiceInterface()
         {
             // Allows us to shamelessly throw stuff to the stdout, even when we're using WPF
-            AllocConsole();
+            // Mono has no AllocConsole; its console is already there.
+            if (Type.GetType("Mono.Runtime") == null) AllocConsole();
             Console.WriteLine("Starting Fake Remote Interface");
 
             // The sample/cell properties container
