@@ -6,9 +6,12 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
-using DilGui;
+using Autofac;
+using DilatometerOptionController;
 using DilGui.Model;
+using DilGui.Model.DataContainers;
 using DilGui.Sequences;
+using QuantumDesign.QDInstrument;
 using RemoteServerInterface;
 using Xunit;
 
@@ -17,7 +20,10 @@ namespace Dilatometer.Tests
     /// <summary>
     /// DilGui's client of the server, DocCommunicator, over remoting on 127.0.0.1 as MainWindow
     /// connects it; and the sequence commands' file lines. No WPF type is touched.
+    /// Runs alone: the server's records share a static cache that two controllers built at once
+    /// would both change.
     /// </summary>
+    [Collection("DilGui")]
     public class DilGuiTests
     {
         static readonly TcpChannel Channel = Register();
@@ -34,34 +40,65 @@ namespace Dilatometer.Tests
             return new DocCommunicator((IRemoteServerInterface)Activator.GetObject(typeof(IRemoteServerInterface), url));
         }
 
-        /// <summary>DilGui's in-memory server, served over the channel under the server's URI.</summary>
-        static DocCommunicator ConnectToFake()
+        /// <summary>
+        /// The server's own remote interface on a controller from its container with the simulation
+        /// module, as Program.Main builds it for -s, served over the channel on 127.0.0.1.
+        /// </summary>
+        static void WithServer(Action<DocCommunicator, string> test)
         {
-            string uri = "RemoteServerInterface" + Guid.NewGuid().ToString("N");
-            RemotingServices.Marshal(new FakeRemoteServiceInterface(), uri);
-            return Connect(Channel.GetUrlsForUri(uri)[0]);
+            string root = Programs.NewWorkDir();
+            foreach (var dir in new[] { "System", "Standards", "Calibrations/Cells", "Calibrations/Probes" })
+                Directory.CreateDirectory(Path.Combine(root, dir));
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new DOCSimModule(Path.Combine(root, "System"), QDInstrumentBase.QDInstrumentType.UserDefinedDIM));
+            using (var container = builder.Build())
+            using (var scope = container.BeginLifetimeScope())
+            {
+                string uri = "RemoteServerInterface" + Guid.NewGuid().ToString("N");
+                RemotingServices.Marshal(new global::DilatometerOptionController.Remoting.RemoteServerInterface((OptionController)scope.Resolve<IOptionController>()), uri);
+                test(Connect(Channel.GetUrlsForUri(uri)[0]), root);
+            }
+        }
+
+        /// <summary>As MainModel's new-project and open-project handlers drive it.</summary>
+        static void CreateAndOpen(DocCommunicator doc, string project)
+        {
+            Assert.Empty(doc.CreateNewProject(project));
+            Assert.Empty(doc.OpenProject(project));
+            Assert.Equal(project, doc.GetCurrentProjectPath());
+        }
+
+        [Fact]
+        public void CreatesAndOpensAProject()
+        {
+            WithServer((doc, root) =>
+            {
+                string project = Path.Combine(root, "Project");
+                Assert.Empty(doc.CloseProject());
+                Assert.Null(doc.GetMeasurementStatus());
+
+                var errors = doc.OpenProject(Path.Combine(root, "missing"));
+                Assert.Equal("Fatal", Assert.Single(errors).Severity.ToString());
+
+                CreateAndOpen(doc, project);
+            });
         }
 
         [Fact]
         public void AnswersBecomeContainersAndErrorLists()
         {
-            DocCommunicator doc = ConnectToFake();
+            WithServer((doc, root) =>
+            {
+                TemperatureScanContainer scan = doc.GetDefaultScanTParams();
+                Assert.Equal(300.0, scan.TempStart);
+                Assert.Equal(AcquisitionMode.Standard, scan.Mode);
 
-            var sampleCells = doc.GetAllSampCellProps();
-            Assert.Equal(new[] { "Fake Sample and Cell Prop 1", "Fake Sample and Cell Prop 2" }, new[] { sampleCells[0].SampleName, sampleCells[1].SampleName });
+                var results = doc.RunCellAndProbeTest();
+                Assert.Contains(results, r => r.Message == "Probe plugged in" && r.Dispostion.ToString() == "pass");
 
-            string viewPath = doc.GetListOfViews(null)[0];
-            BaseViewContainer view = doc.GetViewProperties(viewPath);
-            Assert.IsType<ThermalExpansionViewContainer>(view);
-            Assert.Equal(viewPath, view.Path);
-
-            var errors = doc.ValidateSampleCellProperties(sampleCells[0]);
-            Assert.Equal(3, errors.Count);
-            Assert.Equal(DilatometerOptionController.ErrorMessage.ErrorSeverity.Conditional, errors[0].Severity);
-
-            Assert.Empty(doc.CloseProject());
-            Assert.Equal("", doc.GetCurrentProjectPath());
-            Assert.Null(doc.GetSampleCellProperties("no such sample"));
+                var errors = doc.CalcCellConstParams(new CalcCellConstContainer());
+                Assert.StartsWith("CalcCellConstParams failed", Assert.Single(errors).Message);
+            });
         }
 
         [Theory]
@@ -95,15 +132,16 @@ namespace Dilatometer.Tests
                     try { doc.GetCurrentProjectPath(); break; }
                     catch (Exception) when (tries < 300) { Thread.Sleep(100); }
                 }
-                string project = Path.Combine(Programs.NewWorkDir(), "Project");
-
-                Assert.Empty(doc.CreateNewProject(project));
-                Assert.Empty(doc.OpenProject(project));
-                Assert.Equal(project, doc.GetCurrentProjectPath());
+                CreateAndOpen(doc, Path.Combine(Programs.NewWorkDir(), "Project"));
 
                 doc.Shutdown();
                 server.WaitForExit(30000);
             }
         }
+    }
+
+    [CollectionDefinition("DilGui", DisableParallelization = true)]
+    public class DilGuiCollection
+    {
     }
 }

@@ -16,7 +16,7 @@ namespace DilGui
     /// a JSON string, null or "". Getters built on Find serialize an unknown path as the JSON text
     /// "null", while the two calibration getters throw ArgumentException instead.
     /// </summary>
-    class FakeRemoteServiceInterface : MarshalByRefObject, IRemoteServerInterface
+    class FakeRemoteServiceInterface : IRemoteServerInterface
     {
         private List<SampleCellPropContainer> _sampleAndCellContainerList;
         private String _currentProjPath = @"C:\Dalberel\Data\Projects\My First Project";
