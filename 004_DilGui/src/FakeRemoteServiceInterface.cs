@@ -65,7 +65,8 @@ namespace DilGui
         public FakeRemoteServiceInterface()
         {
             // Allows us to shamelessly throw stuff to the stdout, even when we're using WPF
-            AllocConsole();
+            // Mono has no AllocConsole; its console is already there.
+            if (Type.GetType("Mono.Runtime") == null) AllocConsole();
             Console.WriteLine("Starting Fake Remote Interface");
 
             // The sample/cell properties container
