@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using MELSADEX.Exceptions;
-
 using MELSADEX.Interfaces;
 
 using Newtonsoft.Json;

@@ -275,22 +275,23 @@ namespace MELSADEX
                                 if (runMode == RunMode.Continuous)
                                 {
                                     // In continuous mode a missing input file is retried on the
-                                    // next pass with no delay.
+                                    // next pass after a short wait.
                                     if (File.Exists(inputFile))
                                     {
-                                        // A failed read only sets read_error. Continuous mode
-                                        // keeps tracking and tries again on the next pass.
-                                        pipelineStatus = optimusPrime.ProcessNewDataChunk() ? (PipeLineStatus.tracking) : (PipeLineStatus.read_error);
+                                        // True means more rows are waiting (lagging); false means
+                                        // the transform has caught up with its input (tracking).
+                                        pipelineStatus = optimusPrime.ProcessNewDataChunk() ? (PipeLineStatus.lagging) : (PipeLineStatus.tracking);
 
                                         if (pipelineStatus == PipeLineStatus.tracking)
                                         {
-                                            // The 50 ms wait happens only after a successful
-                                            // chunk.
+                                            // The 50 ms wait happens only while caught up, short
+                                            // enough to answer the server within its 300 ms.
                                             Thread.Sleep(50);
                                         }
                                     }
                                     else
                                     {
+                                        Thread.Sleep(50);
                                         continue;
                                     }
 
@@ -299,11 +300,11 @@ namespace MELSADEX
                                 {
                                     // In one-shot mode the loop ends only when ProcessNewDataChunk
                                     // returns false or the file is missing. A true return marks
-                                    // the status complete and calls it again on the next pass.
+                                    // the status lagging and calls it again on the next pass.
                                     if (File.Exists(inputFile))
                                     {
                                         shutdown = !optimusPrime.ProcessNewDataChunk();
-                                        pipelineStatus = shutdown ? PipeLineStatus.read_error : PipeLineStatus.complete;
+                                        pipelineStatus = shutdown ? PipeLineStatus.complete : PipeLineStatus.lagging;
                                     }
                                     else
                                     {

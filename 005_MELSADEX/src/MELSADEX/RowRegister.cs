@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-using MELSADEX.Exceptions;
 using MELSADEX.Interfaces;
 
 using Newtonsoft.Json;
