@@ -224,8 +224,8 @@ namespace MergeDat
                                 }
                                 else
                                 {
-                                    if (columnMap[index].ContainsKey(kvp.Key))
-                                        columnMap[index].Remove(kvp.Key);
+                                    if (columnMap[index].ContainsKey(kvp.Value))
+                                        columnMap[index].Remove(kvp.Value);
                                 }
                             }
                         }

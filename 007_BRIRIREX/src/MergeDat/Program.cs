@@ -298,6 +298,13 @@ namespace MergeDat
 							// the merge from scratch and discards the output written so far.
 							pipelineStatus = merger.ProcessData();
 
+							// Nothing to merge yet: wait a little instead of spinning, short
+							// enough to answer the server within its 300 ms.
+							if (pipelineStatus == PipeLineStatus.tracking || pipelineStatus == PipeLineStatus.starting_up)
+							{
+								Thread.Sleep(50);
+							}
+
 							// A one-shot run ends here. Returning still passes through finally,
 							// which closes the channel.
 							if (pipelineStatus == PipeLineStatus.complete)

@@ -60,7 +60,7 @@ namespace MergeDat
 			if (data.Count > 0)
 			{
 				List<string> splitLine = new List<string>(data.Peek().Split(','));
-				if (timestampColumn < splitLine.Count && double.TryParse(splitLine[timestampColumn], out timestamp))
+				if (timestampColumn >= 0 && timestampColumn < splitLine.Count && double.TryParse(splitLine[timestampColumn], out timestamp))
 				{
 					return true;
 				}
@@ -94,7 +94,7 @@ namespace MergeDat
 
 				// A line with an unparsable timestamp is still returned, and lastReadTimestamp
 				// keeps its previous value.
-				if (timestampColumn < splitLine.Count && double.TryParse(splitLine[timestampColumn], out ts))
+				if (timestampColumn >= 0 && timestampColumn < splitLine.Count && double.TryParse(splitLine[timestampColumn], out ts))
 				{
 					lastReadTimestamp = ts;
 				}
@@ -147,7 +147,7 @@ namespace MergeDat
 					}
 				}
 
-				if (timestampColumn < dataHeader.Count)
+				if (timestampColumn < dataHeader.Count && timestampColumn >= 0)
 				{
 					TimestampColumnName = dataHeader[timestampColumn];
 				}

@@ -38,11 +38,4 @@ namespace MergeDat
         complete,
         paused,
     }
-
-    internal enum WaitingState
-    {
-        NotWaiting,
-        WaitingForSocketResponse,
-        WaitingForCommandLineResponse,
-    }
 }
