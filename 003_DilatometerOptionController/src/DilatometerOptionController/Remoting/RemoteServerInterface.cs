@@ -20,7 +20,9 @@ namespace DilatometerOptionController.Remoting
     /// reply instead of an exception. Methods without a try block do not follow this rule: anything
     /// thrown there reaches the caller and is not logged.
     /// </summary>
-    internal class RemoteServerInterface : MarshalByRefObject, IRemoteServerInterface, IDisposable
+    // Not IDisposable: Mono disposes each SingleCall object after its call, and Dispose disconnects
+    // the service, so no later call would find it.
+    internal class RemoteServerInterface : MarshalByRefObject, IRemoteServerInterface
     {
         #region Fields
         /// <summary>
@@ -408,7 +410,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateScanHParams(String dictOfParams)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
             DOCError derror;
             try
             {
@@ -456,7 +458,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateContinuousScanParams(String dictOfParams)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
             DOCError derror;
             try
             {
@@ -794,7 +796,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateViewProperties(string dictionaryOfViewProps)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
 
             try
             {
@@ -922,7 +924,7 @@ namespace DilatometerOptionController.Remoting
 
         public String ValidateCalcCellConstParams(string dictionaryOfCellConstParmas)
         {
-            IList fieldErrors = new List<DOCError>();
+            IList<DOCError> fieldErrors = new List<DOCError>();
             try
             {
                 var cellConstParms = JsonConvert.DeserializeObject<CellConstGenParams>(dictionaryOfCellConstParmas);
