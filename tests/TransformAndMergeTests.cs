@@ -77,6 +77,7 @@ namespace Dilatometer.Tests
             File.WriteAllText(Path.Combine(dir, "t.cfg"), "{\"register\":{\"row\":[{\"name\":\"d\",\"out\":\"Double\"}],\"global\":[]}," +
                 "\"transform\":[\"setrowitem\",\"d\",[\"mult\",[\"getrowitemfloat\",\"_temp\"],2]]}");
             using (var process = Programs.Start("MVTransform.exe", "-port=33231 -c=t.cfg -i=in.dat -o=out.dat -d=dump.txt -e=err.txt -m=continuous -noPrompt", dir))
+            try
             {
                 Programs.Command(33231, "GetStatus", 20);
                 WaitFor(() => Programs.Command(33231, "GetStatus") == "{\"pipeline_status\" : \"tracking\"}");
@@ -84,6 +85,10 @@ namespace Dilatometer.Tests
                 WaitFor(() => DataRows(Path.Combine(dir, "out.dat")).Contains("2,,310,620"));
                 Assert.Equal("1,,300,600", DataRows(Path.Combine(dir, "out.dat"))[0]);
                 Abort(process, 33231);
+            }
+            finally
+            {
+                if (!process.HasExited) process.Kill();
             }
         }
 
@@ -96,6 +101,7 @@ namespace Dilatometer.Tests
             File.WriteAllText(Path.Combine(dir, "b.dat"), DatHeader + "Time Stamp (sec),Comment,Y\n1001,,2\n");
             File.WriteAllText(Path.Combine(dir, "m.cfg"), "{\"params\":{}}");
             using (var process = Programs.Start("MVMerge.exe", "-port=33232 -c=m.cfg -i1=a.dat -i2=b.dat -o=out.dat -d=dump.txt -e=err.txt -m=continuous -noPrompt", dir))
+            try
             {
                 Programs.Command(33232, "GetStatus", 20);
                 WaitFor(() => Programs.Command(33232, "GetStatus") == "{\"pipeline_status\" : \"tracking\"}");
@@ -105,6 +111,10 @@ namespace Dilatometer.Tests
                 WaitFor(() => DataRows(Path.Combine(dir, "out.dat")).Length == 3);
                 Assert.Equal(new[] { ",1000,1,", ",1001,,2", ",1002,3," }, DataRows(Path.Combine(dir, "out.dat")));
                 Abort(process, 33232);
+            }
+            finally
+            {
+                if (!process.HasExited) process.Kill();
             }
         }
     }
