@@ -532,6 +532,11 @@ namespace DilCapture
             var ipgProperties = IPGlobalProperties.GetIPGlobalProperties();
             var ipEndPoints = ipgProperties.GetActiveTcpListeners();
             var ports = ipEndPoints.Select(p => p.Port).ToList();
+            // Mono lists every TCP socket as a listener, a connection closed in the last minute
+            // too; its listening sockets are the connections in the Listen state.
+            if (Type.GetType("Mono.Runtime") != null)
+                ports = ipgProperties.GetActiveTcpConnections().Where(c => c.State == TcpState.Listen)
+                    .Select(c => c.LocalEndPoint.Port).ToList();
             return ports.Contains(port);
         }
 
