@@ -16,6 +16,7 @@ namespace Dilatometer.Tests
             File.WriteAllText(Path.Combine(dir, "QDInstrument.state"), "tempSet 250\n");
             using (var process = Programs.Start("DilCapture.exe", "-port=33203 -output=\"out.sjson\" -errorLog=\"err.txt\" " +
                 "-d=\"dump.txt\" -mode=\"continuous\" -noPrompt", dir))
+            try
             {
                 var status = JObject.Parse(Programs.Command(33203, "GetStatus", 20));
                 Assert.Equal("running", (string)status["acquisition_status"]);
@@ -25,6 +26,10 @@ namespace Dilatometer.Tests
                 Thread.Sleep(4000);
                 Programs.Command(33203, "Abort");
                 Assert.True(process.WaitForExit(10000));
+            }
+            finally
+            {
+                if (!process.HasExited) process.Kill();
             }
 
             var rows = File.ReadAllLines(Path.Combine(dir, "out.sjson")).Select(l => JObject.Parse(l.TrimEnd(','))).ToList();
