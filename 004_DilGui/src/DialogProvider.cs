@@ -1,42 +1,39 @@
-using System;
 using DilGui.ViewModel.WizardViewModels;
 using DilGui.View.BaselineTables;
+using DilGui.View.Calibrations;
+using DilGui.View.Measurements;
 using DilGui.View.RenameSampleCellProperty;
 using DilGui.View.RenameView;
 using DilGui.View.Sequences;
+using DilGui.View.Wizard;
 
 namespace DilGui
 {
     /// <summary>
-    /// Creates each dialog with the main view model as its data context. The dialogs whose window
-    /// class does not exist yet throw, naming the missing window.
+    /// Creates each dialog with the main view model as its data context (the wizard with its own
+    /// view model).
     /// </summary>
     public class DialogProvider : IDialogProvider
     {
         public MainViewModel DataContextProvider { get; set; }
 
-        private static Exception Missing(string window)
-        {
-            return new NotImplementedException("The " + window + " window does not exist yet.");
-        }
-
-        public IWizardDialog GetWizardDialog(WizardViewModel wizViewModel) { throw Missing("WizardDialog"); }
+        public IWizardDialog GetWizardDialog(WizardViewModel wizViewModel) { return new WizardDialog(wizViewModel); }
 
         public INewSampleAndCellPropertiesDialog GetNewSampleAndCellPropertiesDialog() { return new NewSampleAndCellPropertiesDialog(DataContextProvider); }
 
         public IRenameSampleCellPropertyDialog GetRenameSampleCellPropertyDialog() { return new RenameSampleCellPropertyDialog(DataContextProvider); }
 
-        public IRunThermalExpansionMeasurementDialog GetThermalExpansionMeasurementDialog() { throw Missing("RunThermalExpansionMeasurementDialog"); }
+        public IRunThermalExpansionMeasurementDialog GetThermalExpansionMeasurementDialog() { return new RunThermalExpansionMeasurementDialog(DataContextProvider); }
 
-        public IRunMagnetostrictionMeasurementDialog GetMagnetostrictionMeasurementDialog() { throw Missing("RunMagnetostrictionMeasurementDialog"); }
+        public IRunMagnetostrictionMeasurementDialog GetMagnetostrictionMeasurementDialog() { return new RunMagnetostrictionMeasurementDialog(DataContextProvider); }
 
-        public IRunContinuousMeasurementDialog GetContinuousMeasurementDialog() { throw Missing("RunContinuousMeasurementDialog"); }
+        public IRunContinuousMeasurementDialog GetContinuousMeasurementDialog() { return new RunContinuousMeasurementDialog(DataContextProvider); }
 
-        public IDefineNewRangeDialog GetDefineNewRangeDialog() { throw Missing("DefineNewRangeDialog"); }
+        public IDefineNewRangeDialog GetDefineNewRangeDialog() { return new DefineNewRangeDialog(DataContextProvider); }
 
-        public IEditMeasScanProperitesDialog GetEditMeasScanDialog() { throw Missing("EditMeasScanPropertiesDialog"); }
+        public IEditMeasScanProperitesDialog GetEditMeasScanDialog() { return new EditMeasScanPropertiesDialog(DataContextProvider); }
 
-        public IThermalExpansionViewDialog GetThermalExpansionViewDialog() { throw Missing("ThermalExpansionViewDialog"); }
+        public IThermalExpansionViewDialog GetThermalExpansionViewDialog() { return new ThermalExpansionViewDialog(DataContextProvider); }
 
         public IMagnetoRestrictionViewDialog GetMagnetoRestrictionViewDialog() { return new MagnetoRestrictionViewDialog(DataContextProvider); }
 
@@ -46,19 +43,19 @@ namespace DilGui
 
         public IRenameViewDialog GetRenameViewDialog() { return new RenameViewDialog(DataContextProvider); }
 
-        public ICalcNewCellConstantDialog GetCalcNewCellConstDialog() { throw Missing("CalcNewCellConstantDialog"); }
+        public ICalcNewCellConstantDialog GetCalcNewCellConstDialog() { return new CalcNewCellConstantDialog(DataContextProvider); }
 
         public IBaselineTableVsTempDialog GetBaselineTableVsTempDialog() { return new BaselineTableVsTempDialog(DataContextProvider); }
 
         public IBaselineTableVsFieldDialog GetBaselineTableVsFieldDialog() { return new BaselineTableVsFieldDialog(DataContextProvider); }
 
-        public IEditBaselineTableDialog GetEditBaselineTableDialog() { throw Missing("EditBaselineTableDialog"); }
+        public IEditBaselineTableDialog GetEditBaselineTableDialog() { return new EditBaselineTableDialog(DataContextProvider); }
 
-        public IEditCellCalibrationDialog GetEditCellCalibrationDialog() { throw Missing("EditCellCalibrationDialog"); }
+        public IEditCellCalibrationDialog GetEditCellCalibrationDialog() { return new EditCellCalibrationDialog(DataContextProvider); }
 
-        public IEditProbeCalibrationDialog GetEditProbeCalibrationDialog() { throw Missing("EditProbeCalibrationDialog"); }
+        public IEditProbeCalibrationDialog GetEditProbeCalibrationDialog() { return new EditProbeCalibrationDialog(DataContextProvider); }
 
-        public ISeqThermalExpansionMeasurementDialog GetSeqThermalExpansionMeasurentDialog() { throw Missing("SeqThermalExpansionMeasurementDialog"); }
+        public ISeqThermalExpansionMeasurementDialog GetSeqThermalExpansionMeasurentDialog() { return new SeqThermalExpansionMeasurementDialog(DataContextProvider); }
 
         public ISeqMagnetostrictionMeasurementDialog GetSeqMagnetostrictionMeasurementDialog() { return new SeqMagnetostrictionMeasurementDialog(DataContextProvider); }
 

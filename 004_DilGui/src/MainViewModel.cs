@@ -213,14 +213,17 @@ namespace DilGui
             // Thermal expansion
             ThermalExpansionViewCommand = new RelayCommand(_model.HandleThermalExpansionView, this.AlwaysEnableThisCommand);
             ThermExpApplyAndStreamCommand = new RelayCommand(_model.HandleThermExpApplyAndStream, this.AlwaysEnableThisCommand);
+            ThermExpApplyCommand = new RelayCommand(o => _model.HandleThermExpApplyAndStream(false), this.AlwaysEnableThisCommand);
             ThermExpSaveCommand = new RelayCommand(_model.HandleThermExpSave, this.AlwaysEnableThisCommand);
             // Magnetostriction
             MagnetostrictionViewCommand = new RelayCommand(_model.HandleMagnetostrictionView, AlwaysEnableThisCommand);
             MagnetostrictionApplyAndStreamCommand = new RelayCommand(_model.HandleMagnetostrictionApplyAndStream, AlwaysEnableThisCommand);
+            MagnetostrictionApplyCommand = new RelayCommand(o => _model.HandleMagnetostrictionApplyAndStream(false), AlwaysEnableThisCommand);
             MagnetostrictionSaveCommand = new RelayCommand(_model.HandleMagnetostrictionSave, AlwaysEnableThisCommand);
             // Raw dilation
             RawDilationViewCommand = new RelayCommand(_model.HandleRawDilationView, AlwaysEnableThisCommand);
             RawDilationApplyAndStreamCommand = new RelayCommand(_model.HandleRawDilationApplyAndStream, AlwaysEnableThisCommand);
+            RawDilationApplyCommand = new RelayCommand(o => _model.HandleRawDilationApplyAndStream(false), AlwaysEnableThisCommand);
             RawDilationSaveCommand = new RelayCommand(_model.HandleRawDilationSave, AlwaysEnableThisCommand);
             // Merge
             MergeViewCommand = new RelayCommand(_model.HandleMergeView, this.AlwaysEnableThisCommand);
