@@ -53,8 +53,9 @@ namespace DilatometerOptionController.Hardware
         }
 
         /// <summary>
-        /// Zero until Service reads the host limits once, 2 seconds after start. They are never
-        /// refreshed, and GetTempLimits and GetMagnetLimits read them without the lock.
+        /// Read from the host once, in the constructor, so no caller sees them zero (MeasurementManager
+        /// keeps its first read). They are never refreshed, and GetTempLimits and GetMagnetLimits read
+        /// them without the lock.
         /// </summary>
         private double temp_minTemp = 0, temp_maxTemp = 0, temp_minRate = 0, temp_maxRate = 0;
         private double field_maxField = 0, field_minRate = 0, field_maxRate = 0;
@@ -63,6 +64,8 @@ namespace DilatometerOptionController.Hardware
         public SimInstrument(LocalQDInstrument instrument)
         {
             theInstrument = instrument;
+            theInstrument.GetTempLimits(ref temp_minTemp, ref temp_maxTemp, ref temp_minRate, ref temp_maxRate);
+            theInstrument.GetMagnetLimits(ref field_maxField, ref field_minRate, ref field_maxRate);
 
                 // service loop to ensure we keep our working variables up to date with the instrument
                 tokenSource = new CancellationTokenSource();
@@ -214,11 +217,6 @@ namespace DilatometerOptionController.Hardware
         {
             ct.ThrowIfCancellationRequested();
             Thread.Sleep(2000);
-            lock (_sync)
-            {
-                theInstrument.GetTempLimits(ref temp_minTemp, ref temp_maxTemp, ref temp_minRate, ref temp_maxRate);
-                theInstrument.GetMagnetLimits(ref field_maxField, ref field_minRate, ref field_maxRate);
-            }
 
             try
             {
