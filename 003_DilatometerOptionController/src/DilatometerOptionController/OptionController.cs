@@ -1424,10 +1424,11 @@ namespace DilatometerOptionController
                 // The stamp is an eight-digit date, a dash and a six-digit 24-hour time, formatted
                 // with the invariant culture so the name does not change with the machine's
                 // locale.
-                string newName = curProps.creationTime.ToString("yyyyMMdd-HHmmss", culture);
-                string newPath = Path.Combine(versionPath, "calibration_" + newName + ".cfg");
+                // A serial number's first calibration has no current file to archive.
                 if (optionIO.@file.Exists(currentPath))
                 {
+                    string newName = curProps.creationTime.ToString("yyyyMMdd-HHmmss", culture);
+                    string newPath = Path.Combine(versionPath, "calibration_" + newName + ".cfg");
                     optionIO.@file.Move(currentPath, newPath);
                 }
 
@@ -1570,10 +1571,11 @@ namespace DilatometerOptionController
                 var culture = System.Globalization.CultureInfo.InvariantCulture;
                 // Same archive naming as for cells: the creation time of the current file,
                 // formatted with the invariant culture.
-                string newName = curProps.creationTime.ToString("yyyyMMdd-HHmmss", culture);
-                string newPath = Path.Combine(versionPath, "calibration_" + newName + ".cfg");
+                // A serial number's first calibration has no current file to archive.
                 if (optionIO.@file.Exists(currentPath))
                 {
+                    string newName = curProps.creationTime.ToString("yyyyMMdd-HHmmss", culture);
+                    string newPath = Path.Combine(versionPath, "calibration_" + newName + ".cfg");
                     optionIO.@file.Move(currentPath, newPath);
                 }
 

@@ -89,9 +89,9 @@ namespace DilatometerOptionController
             catch (Exception ex)
             {
                 // A folder that already exists shows up as an IOException with the message
-                // "directory exists" wrapped by the load. It is turned into a user-facing project
-                // error; anything else is rethrown.
-                if (ex.InnerException is IOException && ex.InnerException.Message == "directory exists")
+                // "directory exists", wrapped (twice) by the container that builds the project
+                // folder. It is turned into a user-facing project error; anything else is rethrown.
+                if (ex.GetBaseException() is IOException && ex.GetBaseException().Message == "directory exists")
                     throw new ProjectErrorException("The requested project name already exists.");
                 throw ex;
             }
@@ -120,7 +120,7 @@ namespace DilatometerOptionController
                     // ValidateRegion and SetMeasurementRegionProperties build the datafile and
                     // index paths from ProjectPath. Without this they would check regions against
                     // the previous project's data. The saved currentPath puts it back when
-                    // validation fails or the folder is missing.
+                    // the load fails.
                     ProjectPath = path;
                     var indexPath = Path.Combine(ProjectPath, "raw", "data.idx");
                     var datfilePath = Path.Combine(ProjectPath, "raw", "data.sjson");
@@ -148,7 +148,7 @@ namespace DilatometerOptionController
                     errors.AddRange(LoadViewTable(folder, projRec));
                     errors.AddRange(LoadBaselineTable(folder, projRec));
                     // DON'T start the indexer when doing a fatal load!
-                    if (errors.HasFatalErrors()) return errors;
+                    if (errors.HasFatalErrors()) { ProjectPath = currentPath; return errors; }
 
                     List<DOCError> valErrors;
                     // The new record replaces the current one only when validation finds no fatal
@@ -174,10 +174,13 @@ namespace DilatometerOptionController
                         errors.AddRange(valErrors);
                     }
                 }
-                catch (DirectoryNotFoundException dfex)
+                catch (Exception ex)
                 {
+                    // The container wraps the folder's DirectoryNotFoundException; anything else
+                    // goes on to the caller, with the previous path back in place.
                     ProjectPath = currentPath;
-                    errors.Add(new DOCError(dfex.Message, DOCError.ErrorSeverity.Fatal));
+                    if (!(ex.GetBaseException() is DirectoryNotFoundException)) throw;
+                    errors.Add(new DOCError(ex.GetBaseException().Message, DOCError.ErrorSeverity.Fatal));
                 }
             }
             return errors;

@@ -54,7 +54,7 @@ namespace DilatometerOptionController.Records
             serializer.Converters.Clear();
             serializer.Converters.Add(new ViewRecordJsonConverter()); 
             serializer.Formatting = Formatting.Indented;
-            using (var sw = new StreamWriter(path + "\\view.cfg"))
+            using (var sw = new StreamWriter(Path.Combine(path, "view.cfg")))
             using (JsonWriter writer = new JsonTextWriter(sw))
             {
                 serializer.Serialize(writer, this);
@@ -413,9 +413,7 @@ namespace DilatometerOptionController.Records
                 {
                     if (timestamp == "current")
                     {
-                        // A current calibration takes its time from the serial-number folder, not
-                        // from the file.
-                        target.creationTime = File.GetCreationTime(Path.GetDirectoryName(Path.GetDirectoryName(path)));
+                        // A current calibration keeps the file's Date, as CalVersion lists it.
                         target.isCurrent = true;
                     }
                     else
