@@ -72,6 +72,7 @@ namespace Dilatometer.Tests
                 catch (Exception) { }
                 if (!Process.WaitForExit(20000)) Process.Kill();
                 Process.Dispose();
+                Directory.Delete(Root, true);
             }
         }
 
