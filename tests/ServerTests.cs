@@ -23,7 +23,7 @@ namespace Dilatometer.Tests
             ChannelServices.RegisterChannel(new TcpClientChannel("ServerTests", null), false);
         }
 
-        sealed class Server : IDisposable
+        internal sealed class Server : IDisposable
         {
             public readonly string Root = Programs.NewWorkDir();
             public readonly IRemoteServerInterface Remote = (IRemoteServerInterface)Activator.GetObject(
@@ -76,12 +76,12 @@ namespace Dilatometer.Tests
             }
         }
 
-        static string C1(int constant)
+        internal static string C1(int constant)
         {
             return "{\"Serial Number\":\"C1\",\"Cell Constant\":" + constant + ",\"Thermometer Table ID\":\"therm.dat\"}";
         }
 
-        static string Sample(string description, int length)
+        internal static string Sample(string description, int length)
         {
             return "{\"Description\":\"" + description + "\",\"Sample Length\":" + length +
                    ",\"Cell Serial Number ID\":\"C1\",\"Probe Serial Number ID\":\"P1\"}";

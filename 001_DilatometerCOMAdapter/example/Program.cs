@@ -4,7 +4,7 @@ using DilatometerCOMAdapter;
 namespace AdapterExample
 {
     /// <summary>
-    /// Usage: AdapterExample.exe EMPTY_FOLDER. Creates a project there through the adapter, as a
+    /// Usage: AdapterExample.exe NEW_FOLDER. Creates a project there through the adapter, as a
     /// sequence in the instrument host would, and prints the project path and the chamber status.
     /// </summary>
     static class Program
