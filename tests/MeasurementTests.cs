@@ -44,6 +44,7 @@ namespace Dilatometer.Tests
         {
             server?.AbortMeasurement();
             container?.Dispose();
+            Directory.Delete(root, true);
         }
 
         static string TempScan(string name, double end, double rate)
