@@ -890,8 +890,8 @@ namespace DilatometerOptionController
         }
 
         /// <summary>
-        /// An empty path is replaced by one made from tableID, and tableID is set to match. On
-        /// fatal validation errors null is returned.
+        /// An empty path is replaced by one made from tableID (with ".dat", as lookups expect), and
+        /// tableID is set to the name. On fatal validation errors null is returned.
         /// </summary>
         public string SetBaselineTable(string baselinePath, Baseline props)
         {
@@ -899,6 +899,7 @@ namespace DilatometerOptionController
             {
                 baselinePath = CreateValidFilename(props.tableID, projectManager.HasBaselineTable, "Default Baseline");
                 props.tableID = baselinePath;
+                baselinePath += ".dat";
             }
             if (!Utility.HasFatalErrors(ValidateBaselineTable(baselinePath, props)))
             {

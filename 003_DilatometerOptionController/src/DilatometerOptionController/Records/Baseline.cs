@@ -57,7 +57,8 @@ namespace DilatometerOptionController.Records
         #endregion // Properties
 
         /// <summary>
-        /// Strings start empty, not null, which is what Validate's tableID check compares against.
+        /// Strings start empty, not null, which is what Validate's tableID check compares against;
+        /// the region ids start as an empty list (an imported table has none), so Serialize can join them.
         /// </summary>
         public Baseline()
         {
@@ -65,6 +66,7 @@ namespace DilatometerOptionController.Records
             projectID = "";
             standardReferenceID = "";
             tableID = "";
+            measureRegionIds = new string[0];
             type = BaselineType.ThermalExpansion;
         }
 

@@ -260,7 +260,7 @@ namespace DilatometerOptionController.Toolchains
         {
             string json = "";
             var outputInterval = dilationAveragingAndOutputInterval;
-            using (StreamReader reader = File.OpenText(systemPath + @"\Templates\GFW.cfg"))
+            using (StreamReader reader = File.OpenText(Path.Combine(systemPath, "Templates", "GFW.cfg")))
             {
                 string str = reader.ReadToEnd();
                 var cfgTemplate = JObject.Parse(str);

@@ -122,7 +122,7 @@ namespace DilatometerOptionController.Toolchains {
                     return result;
                 // Keys missing from the reply keep the defaults of timestamp -1 and unknown.
                 if (jsonValues.ContainsKey("last_timestamp")) {
-                    result.timestamp = (Double)jsonValues["last_timestamp"];
+                    result.timestamp = Convert.ToDouble(jsonValues["last_timestamp"]);
                 }
                 if (jsonValues.ContainsKey("acquisition_status")) {
                     // An unrecognised status name makes TryParse return false and set the field to
