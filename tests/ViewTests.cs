@@ -51,7 +51,11 @@ namespace Dilatometer.Tests
                     "{{\"Name\":\"{0}\",\"Start Timestamp\":{1},\"End Timestamp\":{2},\"Region Type\":\"vsT\",\"Is User Region\":true}}", r, t0 + (r == "R1" ? 5 : 205), t0 + (r == "R1" ? 105 : 305))));
         }
 
-        public void Dispose() { container.Dispose(); }
+        public void Dispose()
+        {
+            container.Dispose();
+            Process.Start("rm", "-rf " + root).WaitForExit(); // not following System's links
+        }
 
         void Write(string file, string text, string dir = null)
         {
@@ -69,7 +73,7 @@ namespace Dilatometer.Tests
                 double t = start + i * 0.5, T = 300 + 0.025 * i;
                 s.AppendLine(string.Format(CultureInfo.InvariantCulture, "{{\"time\":{0},\"cycle_count\":{1},\"tap_imbal\":0,\"coarse_imbal\":0,\"fine_imbal\":{2},\"loop_imbal\":0,\"th_res\":{3}}},", t, 1000 + i, k * (T - 300), 2000 - 2 * T));
                 if (i % 2 == 0)
-                    foreach (var r in new[] { "\"sys_temp\":" + T + ",\"temperature_status\":2", "\"field\":" + 5 * i + ",\"field_status\":1", "\"chamber_pressure\":5", "\"chamber_status\":7", "\"mode\":1" })
+                    foreach (var r in new[] { "\"sys_temp\":" + T.ToString(CultureInfo.InvariantCulture) + ",\"temperature_status\":2", "\"field\":" + 5 * i + ",\"field_status\":1", "\"chamber_pressure\":5", "\"chamber_status\":7", "\"mode\":1" })
                         s.AppendLine(string.Format(CultureInfo.InvariantCulture, "{{\"time\":{0},{1}}},", t + 0.1, r));
             }
             return s.ToString();
@@ -84,7 +88,7 @@ namespace Dilatometer.Tests
         /// <summary>Runs a view to its end and returns its .dat as header columns and data rows.</summary>
         Tuple<string[], string[][]> Generate(string view, string props)
         {
-            Assert.Equal(view, server.SetViewProperties("", props.Replace("}", "," + Cal + "}")));
+            Assert.Equal(view, server.SetViewProperties("", props.TrimEnd('}') + "," + Cal + "}"));
             Assert.Equal("null", server.RunView(view, "n"));
             WaitFor(() => server.GetRunningViews() == "[]");
             var lines = File.ReadAllLines(Path.Combine(project, view + ".dat"));
