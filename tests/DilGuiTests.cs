@@ -30,7 +30,9 @@ namespace Dilatometer.Tests
 
         static TcpChannel Register()
         {
-            var channel = new TcpChannel(new Hashtable { { "port", 0 }, { "rejectRemoteRequests", true } }, null, null);
+            // Its own name: a proxy used before any channel is registered (ServerTests.Server, taken
+            // without ServerTests' static constructor) makes Mono register its default "tcp" channel.
+            var channel = new TcpChannel(new Hashtable { { "name", "DilGuiTests" }, { "port", 0 }, { "rejectRemoteRequests", true } }, null, null);
             ChannelServices.RegisterChannel(channel, false);
             return channel;
         }
