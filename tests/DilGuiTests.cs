@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
-using System.Threading;
 using Autofac;
 using DilatometerOptionController;
 using DilGui.Model;
@@ -119,26 +117,13 @@ namespace Dilatometer.Tests
 
         /// <summary>
         /// The server started as the README starts it, on port 9988, driven as MainModel drives it:
-        /// wait until it answers, create a project, open it.
+        /// create a project, open it.
         /// </summary>
         [Fact]
         public void CreatesAndOpensAProjectOnTheServer()
         {
-            var info = new ProcessStartInfo("xvfb-run", "-a mono DilatometerOptionController.exe -s") { WorkingDirectory = Programs.SystemDir, UseShellExecute = false };
-            info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process server = Process.Start(info))
-            {
-                DocCommunicator doc = Connect("tcp://localhost:9988/RemoteServerInterface");
-                for (int tries = 0; ; tries++)
-                {
-                    try { doc.GetCurrentProjectPath(); break; }
-                    catch (Exception) when (tries < 300) { Thread.Sleep(100); }
-                }
-                CreateAndOpen(doc, Path.Combine(Programs.NewWorkDir(), "Project"));
-
-                doc.Shutdown();
-                server.WaitForExit(30000);
-            }
+            using (var server = new ServerTests.Server("-s"))
+                CreateAndOpen(new DocCommunicator(server.Remote), Path.Combine(server.Root, "Project"));
         }
     }
 
