@@ -16,9 +16,9 @@ namespace QuantumDesign.QDInstrument
     {
         public enum QDInstrumentType { PPMS, QDPPMS, VersaLab, DynaCool, MPMS, MPMS3_SVSM, UserDefinedDIM }
         // Unknown, Stable, Tracking and Sealed have the numbers of DilatometerOptionController.QDInstrumentEnums;
-        // Charging, that file's name for a moving magnet, is what the stand-in reports while the field ramps.
+        // Charging (6 there too), that file's name for a moving magnet, is what the stand-in reports while the field ramps.
         public enum TemperatureStatus { Unknown, Stable, Tracking, Waiting, Drifting }
-        public enum FieldStatus { Unknown, AtZero, ft_hold_zero, ft_hold_nz, Charging }
+        public enum FieldStatus { Unknown, AtZero, ft_hold_zero, ft_hold_nz, Charging = 6 }
         public enum ChamberStatus { Unknown, Error, AtMaximumUp, Sealed, Open, IdleNotSet, Closed, AtMaximumDown, Holding, Seeking, Closing, MovingAndHolding }
         // The callers cast the GUI's numbers into these (approach 0 fast settle, 1 no overshoot;
         // field approach 0 linear, 1 no overshoot, 2 oscillate; field mode 0 persistent, 1 driven).
