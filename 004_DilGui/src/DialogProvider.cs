@@ -17,48 +17,114 @@ namespace DilGui
     {
         public MainViewModel DataContextProvider { get; set; }
 
-        public IWizardDialog GetWizardDialog(WizardViewModel wizViewModel) { return new WizardDialog(wizViewModel); }
+        public IWizardDialog GetWizardDialog(WizardViewModel wizViewModel)
+        {
+            return new WizardDialog(wizViewModel);
+        }
 
-        public INewSampleAndCellPropertiesDialog GetNewSampleAndCellPropertiesDialog() { return new NewSampleAndCellPropertiesDialog(DataContextProvider); }
+        public INewSampleAndCellPropertiesDialog GetNewSampleAndCellPropertiesDialog()
+        {
+            return new NewSampleAndCellPropertiesDialog(DataContextProvider);
+        }
 
-        public IRenameSampleCellPropertyDialog GetRenameSampleCellPropertyDialog() { return new RenameSampleCellPropertyDialog(DataContextProvider); }
+        public IRenameSampleCellPropertyDialog GetRenameSampleCellPropertyDialog()
+        {
+            return new RenameSampleCellPropertyDialog(DataContextProvider);
+        }
 
-        public IRunThermalExpansionMeasurementDialog GetThermalExpansionMeasurementDialog() { return new RunThermalExpansionMeasurementDialog(DataContextProvider); }
+        public IRunThermalExpansionMeasurementDialog GetThermalExpansionMeasurementDialog()
+        {
+            return new RunThermalExpansionMeasurementDialog(DataContextProvider);
+        }
 
-        public IRunMagnetostrictionMeasurementDialog GetMagnetostrictionMeasurementDialog() { return new RunMagnetostrictionMeasurementDialog(DataContextProvider); }
+        public IRunMagnetostrictionMeasurementDialog GetMagnetostrictionMeasurementDialog()
+        {
+            return new RunMagnetostrictionMeasurementDialog(DataContextProvider);
+        }
 
-        public IRunContinuousMeasurementDialog GetContinuousMeasurementDialog() { return new RunContinuousMeasurementDialog(DataContextProvider); }
+        public IRunContinuousMeasurementDialog GetContinuousMeasurementDialog()
+        {
+            return new RunContinuousMeasurementDialog(DataContextProvider);
+        }
 
-        public IDefineNewRangeDialog GetDefineNewRangeDialog() { return new DefineNewRangeDialog(DataContextProvider); }
+        public IDefineNewRangeDialog GetDefineNewRangeDialog()
+        {
+            return new DefineNewRangeDialog(DataContextProvider);
+        }
 
-        public IEditMeasScanProperitesDialog GetEditMeasScanDialog() { return new EditMeasScanPropertiesDialog(DataContextProvider); }
+        public IEditMeasScanProperitesDialog GetEditMeasScanDialog()
+        {
+            return new EditMeasScanPropertiesDialog(DataContextProvider);
+        }
 
-        public IThermalExpansionViewDialog GetThermalExpansionViewDialog() { return new ThermalExpansionViewDialog(DataContextProvider); }
+        public IThermalExpansionViewDialog GetThermalExpansionViewDialog()
+        {
+            return new ThermalExpansionViewDialog(DataContextProvider);
+        }
 
-        public IMagnetoRestrictionViewDialog GetMagnetoRestrictionViewDialog() { return new MagnetoRestrictionViewDialog(DataContextProvider); }
+        public IMagnetoRestrictionViewDialog GetMagnetoRestrictionViewDialog()
+        {
+            return new MagnetoRestrictionViewDialog(DataContextProvider);
+        }
 
-        public IRawDilationViewDialog GetRawDilationViewDialog() { return new RawDilationViewDialog(DataContextProvider); }
+        public IRawDilationViewDialog GetRawDilationViewDialog()
+        {
+            return new RawDilationViewDialog(DataContextProvider);
+        }
 
-        public IMergeViewDialog GetMergeViewDialog() { return new MergeViewDialog(DataContextProvider); }
+        public IMergeViewDialog GetMergeViewDialog()
+        {
+            return new MergeViewDialog(DataContextProvider);
+        }
 
-        public IRenameViewDialog GetRenameViewDialog() { return new RenameViewDialog(DataContextProvider); }
+        public IRenameViewDialog GetRenameViewDialog()
+        {
+            return new RenameViewDialog(DataContextProvider);
+        }
 
-        public ICalcNewCellConstantDialog GetCalcNewCellConstDialog() { return new CalcNewCellConstantDialog(DataContextProvider); }
+        public ICalcNewCellConstantDialog GetCalcNewCellConstDialog()
+        {
+            return new CalcNewCellConstantDialog(DataContextProvider);
+        }
 
-        public IBaselineTableVsTempDialog GetBaselineTableVsTempDialog() { return new BaselineTableVsTempDialog(DataContextProvider); }
+        public IBaselineTableVsTempDialog GetBaselineTableVsTempDialog()
+        {
+            return new BaselineTableVsTempDialog(DataContextProvider);
+        }
 
-        public IBaselineTableVsFieldDialog GetBaselineTableVsFieldDialog() { return new BaselineTableVsFieldDialog(DataContextProvider); }
+        public IBaselineTableVsFieldDialog GetBaselineTableVsFieldDialog()
+        {
+            return new BaselineTableVsFieldDialog(DataContextProvider);
+        }
 
-        public IEditBaselineTableDialog GetEditBaselineTableDialog() { return new EditBaselineTableDialog(DataContextProvider); }
+        public IEditBaselineTableDialog GetEditBaselineTableDialog()
+        {
+            return new EditBaselineTableDialog(DataContextProvider);
+        }
 
-        public IEditCellCalibrationDialog GetEditCellCalibrationDialog() { return new EditCellCalibrationDialog(DataContextProvider); }
+        public IEditCellCalibrationDialog GetEditCellCalibrationDialog()
+        {
+            return new EditCellCalibrationDialog(DataContextProvider);
+        }
 
-        public IEditProbeCalibrationDialog GetEditProbeCalibrationDialog() { return new EditProbeCalibrationDialog(DataContextProvider); }
+        public IEditProbeCalibrationDialog GetEditProbeCalibrationDialog()
+        {
+            return new EditProbeCalibrationDialog(DataContextProvider);
+        }
 
-        public ISeqThermalExpansionMeasurementDialog GetSeqThermalExpansionMeasurentDialog() { return new SeqThermalExpansionMeasurementDialog(DataContextProvider); }
+        public ISeqThermalExpansionMeasurementDialog GetSeqThermalExpansionMeasurentDialog()
+        {
+            return new SeqThermalExpansionMeasurementDialog(DataContextProvider);
+        }
 
-        public ISeqMagnetostrictionMeasurementDialog GetSeqMagnetostrictionMeasurementDialog() { return new SeqMagnetostrictionMeasurementDialog(DataContextProvider); }
+        public ISeqMagnetostrictionMeasurementDialog GetSeqMagnetostrictionMeasurementDialog()
+        {
+            return new SeqMagnetostrictionMeasurementDialog(DataContextProvider);
+        }
 
-        public ISeqContinuousMeasurementDialog GetSeqContinuousMeasurementDialog() { return new SeqContinuousMeasurementDialog(DataContextProvider); }
+        public ISeqContinuousMeasurementDialog GetSeqContinuousMeasurementDialog()
+        {
+            return new SeqContinuousMeasurementDialog(DataContextProvider);
+        }
     }
 }

@@ -317,18 +317,20 @@ namespace DilGui.View
                 return;
             }
 
-            // Both trees use this handler, but it always reads SelectedProjectTreeItem.
+            // Both trees use this handler: an item of CalibrationTree passes that tree's selection.
             MainViewModel theDataContext = this.DataContext as MainViewModel;
+            ProjectTreeItem selectedItem = CalibrationTree.IsAncestorOf((DependencyObject) sender)
+                ? theDataContext.SelectedCalibrationTreeItem : theDataContext.SelectedProjectTreeItem;
 
-            // A double-click before any project item is selected does nothing.
-            if (theDataContext.SelectedProjectTreeItem == null)
+            // A double-click before any item of that tree is selected does nothing.
+            if (selectedItem == null)
             {
                 return;
             }
 
             if (theDataContext.ProjectTreeItemDoubleClickCommand.CanExecute(null))
             {
-                theDataContext.ProjectTreeItemDoubleClickCommand.Execute(theDataContext.SelectedProjectTreeItem);
+                theDataContext.ProjectTreeItemDoubleClickCommand.Execute(selectedItem);
             }
         }
 
