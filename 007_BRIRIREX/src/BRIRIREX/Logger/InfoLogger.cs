@@ -46,7 +46,8 @@ namespace BRIRIREX.Logger
                             if (stdErrOut)
                                 Console.Error.WriteLine(outData);
                             // With a null stream, lines are still removed from the queue, and they
-                            // appear only on the console (consoleOut) and stderr (stdErrOut), or nowhere if both are false.
+                            // appear only on the console (consoleOut) and stderr (stdErrOut), or nowhere
+                            // if both are false.
                             if (outstream != null)
                                 outstream.WriteLine(outData);
                         }
