@@ -31,8 +31,8 @@ namespace GenericFilter
 		{
 			List<string> dataLinesOut = new List<string>();
 
-			// FileHeader and DataHeader must be set before the first call. The flag clears even if
-			// the write below fails.
+			// FileHeader and DataHeader must be set before the first call. The flag clears only
+			// once the write below succeeds.
 			if (initialWrite)
 			{
 				dataLinesOut.Add("[Header]");
@@ -42,14 +42,13 @@ namespace GenericFilter
 				}
 				dataLinesOut.Add("[Data]");
 				dataLinesOut.Add(DataHeader);
-				initialWrite = false;
 			}
 
-			// The queue is emptied here, so during the two tries the lines exist only in this
-			// list.
-			while (dataOut.Count > 0)
+			// The queue is copied here and emptied only after a successful write, so failed
+			// lines are kept for the next call.
+			foreach (string d in dataOut)
 			{
-				dataLinesOut.Add(dataOut.Dequeue());
+				dataLinesOut.Add(d);
 			}
 
 			// One retry, then DatfileWriterWriteFailure.
@@ -63,6 +62,9 @@ namespace GenericFilter
 			{
 				throw new DatfileWriterWriteFailure("Failed to create file outstream. Could not write data to file.");
 			}
+
+			initialWrite = false;
+			dataOut.Clear();
 		}
 
 		/// <summary>
