@@ -303,8 +303,8 @@ namespace BRIRIREX.CANBus
         private readonly ConcurrentDictionary<PdoKey, IPdoTrigger> pdoTriggers;
 
         /// <summary>
-        /// These fields hold the outcome of the most recent native call from any thread. Every SDO
-        /// read and write, and the PDO callback, overwrites them.
+        /// These fields hold the outcome of the most recent native call other than an SDO read.
+        /// Every SDO write, and the PDO callback, overwrites them.
         /// </summary>
         private ushort bytesReceived;
         private uint confirmationCode;
@@ -406,7 +406,9 @@ namespace BRIRIREX.CANBus
             IntPtr bytes = IntPtr.Zero;
             dataReceived = default(T);
 
-            returnCode = 0;
+            short returnCode = 0;
+            ushort bytesReceived = 0;
+            uint confirmationCode = 0;
 
             try
             {
@@ -461,7 +463,9 @@ namespace BRIRIREX.CANBus
             IntPtr bytes = IntPtr.Zero;
             str = "";
 
-            returnCode = 0;
+            short returnCode = 0;
+            ushort bytesReceived = 0;
+            uint confirmationCode = 0;
 
             try
             {
@@ -794,12 +798,12 @@ namespace BRIRIREX.CANBus
             }
             emergencyString = emergencyStringDict[key];
 
-            FormatEmergMsg(node, msg, emergencyString);
+            FormatEmergMsg(node, msg, ref emergencyString);
 
             return true;
         }
 
-        private bool FormatEmergMsg(ushort node, EmergencyStruct emergency, EmergencyString emString)
+        private bool FormatEmergMsg(ushort node, EmergencyStruct emergency, ref EmergencyString emString)
         {
             int idx = emString.message.IndexOf("%");
             if (idx == -1)
@@ -811,70 +815,70 @@ namespace BRIRIREX.CANBus
 
             //  Nodes can send inherently meaningless messages. To make them intelligible, we can replace the text.
             // Apply the formatting received from the sdo read to substitutd format strings on the host
-            string fmt = (emString.message[idx] == 'l') ? emString.message.Substring(idx, 2) : emString.message.Substring(idx, 1);
+            string fmt = emString.message.Substring(idx + 1, Math.Min(emString.message.Length - idx - 1, emString.message.IndexOf("%l", idx) == idx ? 2 : 1));
 
             string toReplace;
             if (fmt == "u")
             {
-                emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
-                idx = emString.message.IndexOf("%", idx + 1);
-                emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
+                idx = emString.message.IndexOf("%", emString.message.IndexOf("%", idx) + 1);
+                emString.message = emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
                 toReplace = "%u";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "d")
             {
-                emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 0)));
-                idx = emString.message.IndexOf("%", idx + 1);
-                emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 2)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 0)));
+                idx = emString.message.IndexOf("%", emString.message.IndexOf("%", idx) + 1);
+                emString.message = emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 2)));
                 toReplace = "%d";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "x")
             {
-                emString.message.Insert(idx, string.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
-                idx = emString.message.IndexOf("%", idx + 1);
-                emString.message.Insert(idx, string.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
+                idx = emString.message.IndexOf("%", emString.message.IndexOf("%", idx) + 1);
+                emString.message = emString.message.Insert(idx, string.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
                 toReplace = "%x";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "ld")
             {
-                emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
                 toReplace = "%ld";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "lu")
             {
-                emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
                 toReplace = "%lu";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "lx")
             {
-                emString.message.Insert(idx, string.Format("{0:X}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:X}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
                 toReplace = "%lx";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "f")
             {
-                emString.message.Insert(idx, string.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
                 toReplace = "%f";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "g")
             {
-                emString.message.Insert(idx, string.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
                 toReplace = "%g";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
             else if (fmt == "e")
             {
-                emString.message.Insert(idx, string.Format("{0:E}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(idx, string.Format("{0:E}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
                 toReplace = "%e";
-                emString.message.Replace(toReplace, "");
+                emString.message = emString.message.Replace(toReplace, "");
             }
-            emString.message = string.Format("Log message from node {0:D}: {0:G}", node, emString);
+            emString.message = string.Format("Log message from node {0:D}: {1:G}", node, emString.message);
             return true;
         }
 
