@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Globalization;
 using DilatometerOptionController.Records;
 using DilatometerOptionController.Toolchains;
 using FileIO;
@@ -170,7 +171,7 @@ namespace DilatometerOptionController
                         j++;
                     }
                 }
-                table.RecordDataLine(string.Join(",", values));
+                table.RecordDataLine(string.Join(",", Array.ConvertAll(values, v => v.ToString(CultureInfo.InvariantCulture))));
             }
 
             // Interpolators are released before the writer flushes the collected lines.
