@@ -135,9 +135,12 @@ namespace DilatometerOptionController
 
             var X = tempList.ToArray();
             var Y = dilCoeffList.ToArray();
-            // Sorts by x and carries each (dilation, coefficient) pair along, so the splines get
-            // ascending x. Equal x values have no guaranteed order.
-            Array.Sort(X,Y);
+            // Sorts by x and carries each (dilation, coefficient) pair and timestamp along, so the
+            // splines get ascending x. Equal x values have no guaranteed order.
+            var order = Enumerable.Range(0, X.Length).ToArray();
+            Array.Sort(X, order);
+            Y = order.Select(j => dilCoeffList[j]).ToArray();
+            var T = order.Select(j => timeList[j]).ToArray();
             int N = X.Length;
             var Yfit = new double[N];
             var coeff = new double[N];
@@ -248,7 +251,7 @@ namespace DilatometerOptionController
             testDat.table.header = new List<string> {"TimeStamp (sec)", xLabel, "Raw Dilation (ppm)", "Raw " + coeffLabel, "Fitted Dilation (ppm)", "Fitted " + coeffLabel};
             for (int i = 0; i < timeList.Count(); i++)
             {
-                var time = timeList[i];
+                var time = T[i];
                 var temp = X[i];
                 var rdil = Yfit[i];
                 var coeffraw = coeff[i];
