@@ -115,8 +115,8 @@ namespace DilatometerOptionController.Hardware
                 canBus.ReadSDO(node, 0x6100, 1, out offset, out ts);
                 Thread.Sleep(100);
                 if (sw.ElapsedMilliseconds > msLongTimeout) throw new TimeoutException();
-                // Math.Abs on an sbyte of -128 throws OverflowException.
-                rval = Math.Abs(offset);
+                // Widened to int first, since Math.Abs on an sbyte of -128 throws OverflowException.
+                rval = Math.Abs((int)offset);
             } while (rval > 63);
 
             // Resume Acquisition - Repeat, until module acknowledges.
