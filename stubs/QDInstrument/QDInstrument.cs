@@ -25,7 +25,7 @@ namespace QuantumDesign.QDInstrument
         public enum TemperatureApproach { Fast_Settle }
         public enum FieldApproach { }
         public enum FieldMode { }
-        public enum ChamberCommand { Hold, Maximum_Down }
+        public enum ChamberCommand { Maximum_Up, Maximum_Down }
     }
 
     public static class QDInstrumentFactory
@@ -140,12 +140,12 @@ namespace QuantumDesign.QDInstrument.LocalQDInstrumentClasses
             return 0;
         }
 
-        // Maximum_Down closes the chamber over ChamberMoveTime; Hold opens it.
+        // Maximum_Down closes the chamber over ChamberMoveTime; Maximum_Up opens it.
         public int GetChamberEx(ref ChamberStatus status, ref double timestamp)
         {
             var s = Load();
             timestamp = Now();
-            if (s["chamberCmd"] == (int)ChamberCommand.Hold) status = ChamberStatus.Open;
+            if (s["chamberCmd"] == (int)ChamberCommand.Maximum_Up) status = ChamberStatus.AtMaximumUp;
             else if (s["chamberCmd"] != (int)ChamberCommand.Maximum_Down) status = ChamberStatus.Closed;
             else status = timestamp - s["chamberTime"] < ChamberMoveTime ? ChamberStatus.Closing : ChamberStatus.AtMaximumDown;
             return 0;

@@ -20,6 +20,7 @@ namespace DilatometerOptionController.Hardware
 
         public IDilatometerModule Module { get; private set; }
         private readonly object sync = new object();
+        private readonly object requestSync = new object();
 
         private readonly PolledDataStore dataStore;
         protected CancellationToken ct;
@@ -222,17 +223,20 @@ namespace DilatometerOptionController.Hardware
         #region Close Chamber
         public bool CloseChamber()
         {
-            lock (sync)
+            lock (requestSync)
             {
-                complete = false;
-                ops = DCSOperations.close;
+                lock (sync)
+                {
+                    complete = false;
+                    ops = DCSOperations.close;
+                }
+
+                // Returns after the service loop has run this request, or once the loop has ended, checking every 100 ms.
+                while (!complete && !task.IsCompleted)
+                    Thread.Sleep(100);
+
+                return complete && result;
             }
-
-            // Returns only after the service loop has run this request, checking every 100 ms.
-            while (!complete)
-                Thread.Sleep(100);
-
-            return result;
 
         }
 
@@ -247,39 +251,45 @@ namespace DilatometerOptionController.Hardware
 
         public bool OpenChamber()
         {
-            lock (sync)
+            lock (requestSync)
             {
-                complete = false;
-                ops = DCSOperations.open;
+                lock (sync)
+                {
+                    complete = false;
+                    ops = DCSOperations.open;
+                }
+
+                while (!complete && !task.IsCompleted)
+                    Thread.Sleep(100);
+
+                return complete && result;
             }
-
-            while (!complete)
-                Thread.Sleep(100);
-
-            return result;
 
         }
 
         private bool OpenChamberTask(IInstrument instrument)
         {
-            // The chamber is opened with the Hold command.
-            return instrument.SetChamber(QDInstrumentBase.ChamberCommand.Hold) == 0;            
+            // The chamber is opened with the Maximum_Up command.
+            return instrument.SetChamber(QDInstrumentBase.ChamberCommand.Maximum_Up) == 0;            
         }
         #endregion
 
         #region go to room temp
         public bool GoToRoomTemperature()
         {
-            lock (sync)
+            lock (requestSync)
             {
-                complete = false;
-                ops = DCSOperations.roomTemp;
+                lock (sync)
+                {
+                    complete = false;
+                    ops = DCSOperations.roomTemp;
+                }
+
+                while (!complete && !task.IsCompleted)
+                    Thread.Sleep(100);
+
+                return complete && result;
             }
-
-            while (!complete)
-                Thread.Sleep(100);
-
-            return result;
    
         }
 
