@@ -210,8 +210,8 @@ namespace DilatometerOptionController.Hardware
         }
 
         /// <summary>
-        /// Any exception from Tick ends the loop silently, and the cached values stop changing
-        /// after that.
+        /// An exception from Tick is ignored for that Tick, and the loop tries again on the
+        /// next one.
         /// </summary>
         protected void Service()
         {
@@ -223,7 +223,14 @@ namespace DilatometerOptionController.Hardware
                 while (true)
                 {
                     if (ct.IsCancellationRequested) break;
-                    Tick();
+                    try
+                    {
+                        Tick();
+                    }
+                    catch (Exception)
+                    {
+                        // Try again on the next Tick
+                    }
                     Thread.Sleep(500);
                 }
             }
