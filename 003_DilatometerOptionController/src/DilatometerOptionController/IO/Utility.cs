@@ -11,6 +11,7 @@ namespace DilatometerOptionController.IO {
         /// </summary>
         public static void CopyDirectoryRecursive(string SourcePath, string DestinationPath) {
             //Now Create all of the directories
+            Directory.CreateDirectory(DestinationPath);
             foreach (string dirPath in Directory.GetDirectories(SourcePath, "*", SearchOption.AllDirectories))
                 Directory.CreateDirectory(dirPath.Replace(SourcePath, DestinationPath));
 
