@@ -56,12 +56,16 @@ namespace DilatometerOptionController.Measurement {
                 return;
             }
             var status = widgetComm.GetStatus();
-            // Retries once after 250 ms. If the capture still gives no status, nothing is stopped
-            // or saved.
+            // Retries once after 250 ms. If the capture still gives no status, the log is stopped
+            // and the loop cancelled, and no region is saved.
             if ( status == null ) { 
                 Thread.Sleep(250);
                 status = widgetComm.GetStatus();
-                if ( status == null ) return;
+                if ( status == null ) {
+                    AbortDilationLog();
+                    tokenSource.Cancel();
+                    return;
+                }
             }
             region_end_time = status.timestamp;
             // Follows the same order as ContinuousMeasure: end time, end event, 8 s of trailing
@@ -193,8 +197,9 @@ namespace DilatometerOptionController.Measurement {
                 // A running Tick finishes first. From idle, cleaningUp or complete nothing is
                 // ended, but the state still becomes complete.
                 if ( state == FieldScanState.ramping || state == FieldScanState.waitingForField || state == FieldScanState.waitingForTime) {
-                    state = FieldScanState.cleaningUp;
+                    if ( state == FieldScanState.ramping ) state = FieldScanState.cleaningUp;
                     EndMeasure();
+                    tokenSource.Cancel();
                 }
                 state = FieldScanState.complete;
             }
