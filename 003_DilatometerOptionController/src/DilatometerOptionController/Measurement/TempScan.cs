@@ -67,14 +67,19 @@ namespace DilatometerOptionController.Measurement
             }
             else
             {
-                // A null status is retried once after 250 ms. If it is still null, the method
-                // returns without stopping the log, cancelling or closing the region.
+                // A null status is retried once after 250 ms. If it is still null, the log is
+                // stopped and the token cancelled, and the method returns without closing the region.
                 AcquisitionStatus status = widgetComm.GetStatus();
                 if (status == null)
                 {
                     Thread.Sleep(250);
                     status = widgetComm.GetStatus();
-                    if (status == null) return;
+                    if (status == null)
+                    {
+                        AbortDilationLog();
+                        tokenSource.Cancel();
+                        return;
+                    }
                 }
 
                 // The region end is taken here, before the 8 s trailing collection, so data after
@@ -236,8 +241,9 @@ namespace DilatometerOptionController.Measurement
                 // forced to complete.
                 if (state == TempScanState.ramping || state == TempScanState.waitingForTemperature || state == TempScanState.waitingForTime)
                 {
-                    state = TempScanState.cleaningUp;
+                    if (state == TempScanState.ramping) state = TempScanState.cleaningUp;
                     EndMeasure();
+                    tokenSource.Cancel();
                 }
                 state = TempScanState.complete;
             }
