@@ -325,8 +325,17 @@ namespace DilatometerOptionController
                 maxTime = maxAgeInSeconds;
                 dataReady = false;
             }
-            while (!dataReady)
+            while (true)
+            {
+                lock (sync)
+                {
+                    if (dataReady)
+                        break;
+                }
+                if (task.IsCompleted)
+                    break;
                 Thread.Sleep(100);
+            }
 
             lock (sync)
             {
@@ -477,7 +486,8 @@ namespace DilatometerOptionController
                 lock (sync)
                 {
                     // The cache is young enough; just release the waiting caller.
-                    dataReady = true;
+                    if (maxTime == maxTimeCopy)
+                        dataReady = true;
                 }
             }
         }
