@@ -46,8 +46,7 @@ namespace DilatometerOptionController.Records
 
         /// <summary>
         /// The hash is the XOR of GetHashCode over every public property, marked JsonProperty or
-        /// not; fields are left out. A null property value throws NullReferenceException when
-        /// hashed.
+        /// not; fields are left out. A null property value hashes as 0.
         /// </summary>
         private static Func<object, int> MakeGetHashCodeMethod(Type type)
         {
@@ -63,8 +62,8 @@ namespace DilatometerOptionController.Records
             foreach (var propertyInfo in type.GetProperties())
             {
                 // for each property on the type, add its hashcode to our final expression
-                var thisPropertyExpression = Expression.Call(Expression.Property(instanceExpression, propertyInfo),
-                    "GetHashCode", Type.EmptyTypes);
+                var thisPropertyExpression = Expression.Call(typeof(JsonMemberwiseEqualityObject), "HashOf", Type.EmptyTypes,
+                    Expression.Convert(Expression.Property(instanceExpression, propertyInfo), typeof(object)));
 
                 // if this is the first property, we need to create the final statement
                 if (finalExpression == null)
@@ -122,6 +121,11 @@ namespace DilatometerOptionController.Records
             var equalsMethod = Expression.Lambda<Func<object, object, bool>>(finalExpression, instanceExpression1, instanceExpression2).Compile();
 
             return equalsMethod;
+        }
+
+        private static int HashOf(object value)
+        {
+            return value == null ? 0 : value.GetHashCode();
         }
 
         public override int GetHashCode()
