@@ -184,10 +184,9 @@ namespace DilatometerOptionController.Records
                 headerDictionary["temperature"] = temperature.ToString(System.Globalization.CultureInfo.InvariantCulture);
             headerDictionary["standardReferenceID"] = standardReferenceID;
             headerDictionary["tableID"] = tableID;
-            // measureRegionIds must be set, since String.Join throws ArgumentNullException on a
-            // null array. The commas survive because Deserialize splits each INFO line on ':'
-            // first.
-            headerDictionary["regionIDs"] = String.Join(",", measureRegionIds);
+            // A null measureRegionIds is written as an empty list. The commas survive because
+            // Deserialize splits each INFO line on ':' first.
+            headerDictionary["regionIDs"] = String.Join(",", measureRegionIds ?? new string[0]);
 
             // These two entries have no case in Deserialize and are skipped on read.
             headerList.Add("INFO,Output_Data_Interpolation:0");
