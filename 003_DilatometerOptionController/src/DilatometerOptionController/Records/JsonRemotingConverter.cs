@@ -19,7 +19,7 @@ namespace DilatometerOptionController.Records
 
             // ToObject uses default settings, so only JsonProperty members are read back. Values
             // stored under remoting names are not mapped.
-            var target = obj.ToObject<MeasurementRegion>();
+            var target = obj.ToObject(objectType);
 
             return target;
         }
