@@ -15,6 +15,10 @@ namespace DilatometerOptionController.Records
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             JObject jo = JObject.Load(reader);
             // Tags must match exactly. A missing "View Type" key throws, but an unknown tag
             // returns null.
