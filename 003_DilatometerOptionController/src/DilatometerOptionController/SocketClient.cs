@@ -81,7 +81,10 @@ namespace DilatometerOptionController
 
                                 lock (sync)
                                 {
-                                    recStr = res;
+                                    if (String.IsNullOrEmpty(sendStr))
+                                    {
+                                        recStr = res;
+                                    }
                                 }
                             }
                         }
@@ -136,6 +139,7 @@ namespace DilatometerOptionController
             lock (sync)
             {
                 sendStr = command;
+                recStr = "";
             }
 
             // Returns an empty string if no reply arrives within about 300 ms. An empty reply
