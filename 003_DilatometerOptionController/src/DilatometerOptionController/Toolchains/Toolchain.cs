@@ -178,7 +178,7 @@ namespace DilatometerOptionController.Toolchains
         {
             var status = "";
             if (widgets.Count > 0)
-                status = widgets[0].GetStatus().pipelineStatus.ToString();
+                status = widgets[0].GetStatus()?.pipelineStatus.ToString() ?? "";
 
             return status;
         }
