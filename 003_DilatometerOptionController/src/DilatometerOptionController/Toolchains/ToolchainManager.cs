@@ -115,27 +115,32 @@ namespace DilatometerOptionController.Toolchains
             // Chains with no running process are removed. A running view chain that reports
             // processing complete is aborted first and then removed. A table chain stays until its
             // processes exit.
-            var completeKeys = new List<string>();
+            var completeKeys = new List<KeyValuePair<string, IToolchain>>();
             foreach (var id in toolchains.Keys.ToList())
             {
-                if (!toolchains[id].IsRunning)
+                IToolchain chain;
+                if (!toolchains.TryGetValue(id, out chain))
                 {
-                    completeKeys.Add(id);
+                    continue;
                 }
-                else if (toolchains[id].IsProcessingComplete && toolchains[id].Type==ToolchainType.View)
+                if (!chain.IsRunning)
+                {
+                    completeKeys.Add(new KeyValuePair<string, IToolchain>(id, chain));
+                }
+                else if (chain.IsProcessingComplete && chain.Type==ToolchainType.View)
                 {
                     // A TimeoutException here stops the pass before anything is removed. The
                     // background loop catches it, but RunToolchain and the list methods pass it on
                     // to their callers.
-                    toolchains[id].Abort();
-                    completeKeys.Add(id);
+                    chain.Abort();
+                    completeKeys.Add(new KeyValuePair<string, IToolchain>(id, chain));
                 }
             }
 
             foreach (var key in completeKeys)
             {
-                IToolchain _tchain;
-                toolchains.TryRemove(key, out _tchain);
+                // Removes the entry only if it still holds the same chain.
+                ((ICollection<KeyValuePair<string, IToolchain>>)toolchains).Remove(key);
             }
         }
 
