@@ -84,17 +84,21 @@ namespace MELSADEX
                 datOut.Add(this.DataHeader);
                 initialWrite = false;
             }
-            // The queue is drained into datOut, so both attempts below write the same lines.
+            // The queue is drained into datOut. Written lines leave datOut, so the retry writes only the rest.
             while (dataOut.Count > 0)
                 datOut.Add(dataOut.Dequeue());
 
-            // One retry is made. The first attempt has already cleared overwrite, so the retry
+            // One retry is made. If the first attempt opened the file it has cleared overwrite, so the retry
             // appends rather than recreating the file.
             bool success = TryWrite(datOut);
             if (!success)
                 success = TryWrite(datOut);
             if (!success)
+            {
+                foreach (var line in datOut)
+                    dataOut.Enqueue(line);
                 throw new DatfileWriterWriteFailure("Failed to create file outstream. Could not write data to file.");
+            }
 
         }
         private bool TryWrite(List<string> datOut)
@@ -103,12 +107,15 @@ namespace MELSADEX
             Owned<IOutStream> outstream = outstreamFactory(outfilePath, overwrite);
             // Only the first stream this writer ever opens overwrites. Every later open, including
             // a retry, appends.
-            overwrite = false;
             if (outstream != null) {
+                overwrite = false;
                 try
                 {
-                    foreach (var line in datOut)
-                        outstream.Value.WriteLine(line);
+                    while (datOut.Count > 0)
+                    {
+                        outstream.Value.WriteLine(datOut[0]);
+                        datOut.RemoveAt(0);
+                    }
                     success = true;
                 }
                 catch (Exception)
@@ -116,7 +123,7 @@ namespace MELSADEX
 
                 }             
             }
-            outstream.Dispose();
+            outstream?.Dispose();
             return success;
         }
     }
