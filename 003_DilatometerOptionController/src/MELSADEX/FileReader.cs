@@ -59,27 +59,28 @@ namespace MELSADEX
                     long posNow = posWas + currentReadSize;
                     fs.Seek(posNow, SeekOrigin.Current);
                     int lb;
-                    if (fs.Length != fs.Position)
+                    // Steps backward from the cut until it reads a line feed, so a chunk
+                    // never ends partway through a line.
+                    fs.Seek(-1, SeekOrigin.Current);
+                    do
                     {
-                        // Steps backward from the cut until it reads a carriage return, so a chunk
-                        // never ends partway through a line.
-                        do
-                        {
-                            lb = fs.ReadByte();
-                            if (lb == '\r')
-                                break;
-                            // Else we go back two spots (1 for new byte and 1 for old byte).
-                            fs.Seek(-2, SeekOrigin.Current);
-                        } while (true);
-                        // At this point we will be at the end of our last useful byte.
-                        // Since we will read from posWas (inclusive) we will need to round back by one.
-                        currentReadSize -= ((posNow - fs.Position) - 1);
-                    }
-                    else
+                        lb = fs.ReadByte();
+                        if (lb == '\n')
+                            break;
+                        if (fs.Position - 2 < posWas)
+                            break;
+                        // Else we go back two spots (1 for new byte and 1 for old byte).
+                        fs.Seek(-2, SeekOrigin.Current);
+                    } while (true);
+                    if (lb == '\n')
                     {
-                        // The cut is at end of file, so everything left is taken, including a last
-                        // line with no line end.
+                        // At this point we are just past the last line feed, which ends the chunk.
                         currentReadSize = fs.Position - posWas;
+                    }
+                    else if ((length - posWas) <= maxChunkSize)
+                    {
+                        // The last line has no line end yet, so it is left for a later call.
+                        return null;
                     }
 
 
