@@ -1079,7 +1079,8 @@ namespace DilGui
                 bool success = _errMsgHandler.HandleErrMsgsAndContinue(_docCommunicator.OpenChamber());
                 if (!success)
                 {
-                    throw (new Exception("Error occured during \"Open Chamber\" command: Could not open chamber."));
+                    _msgBox.ShowError("Error occured during \"Open Chamber\" command: Could not open chamber.");
+                    return;
                 }   
             } 
 
@@ -1121,7 +1122,8 @@ namespace DilGui
                 bool success = _errMsgHandler.HandleErrMsgsAndContinue(_docCommunicator.CloseChamber());
                 if (!success)
                 {
-                    throw (new Exception("Error occured during \"Purge Chamber\" command: Could not close chamber."));
+                    _msgBox.ShowError("Error occured during \"Purge Chamber\" command: Could not close chamber.");
+                    return;
                 }   
             } 
 
