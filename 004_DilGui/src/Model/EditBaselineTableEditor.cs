@@ -202,7 +202,7 @@ namespace DilGui.Model
 
             // The standard reference is only written for thermal expansion tables.
             // Magnetostriction tables keep whatever path they were loaded with.
-            if (_baselineTableCont.BaselineTableType == BaselineTableType.ThermalExpansion)
+            if (_baselineTableCont.BaselineTableType == BaselineTableType.ThermalExpansion && SelectedStdRefDataTable != null)
             {
                 _baselineTableCont.StandardReferencePath = SelectedStdRefDataTable.Path;
             }
