@@ -41,7 +41,8 @@ namespace DilGui
         /// </summary>
         public void Dispose()
         {
-            while (System.Runtime.InteropServices.Marshal.ReleaseComObject(this.objMultiVu) > 0) ;
+            if (this.objMultiVu != null)
+                while (System.Runtime.InteropServices.Marshal.ReleaseComObject(this.objMultiVu) > 0) ;
             this.objMultiVu = null;
             this.objTypeMultiVu = null;
         }
