@@ -35,7 +35,7 @@ namespace DilGui.ViewModel {
 			// A view whose .dat file is not found can get " *" added to its tree label. The run
 			// status decides it.
 			if (_model.CheckIfViewDatFileExists(Path) == false) {
-				if (string.IsNullOrEmpty(viewContainer.RunStatus) || !viewContainer.RunStatus.ToUpper().Contains("STARTING") || !viewContainer.RunStatus.ToUpper().Contains("BACKLOG") || !viewContainer.RunStatus.ToUpper().Contains("PAUSED")) {
+				if (string.IsNullOrEmpty(viewContainer.RunStatus) || (!viewContainer.RunStatus.ToUpper().Contains("STARTING") && !viewContainer.RunStatus.ToUpper().Contains("BACKLOG") && !viewContainer.RunStatus.ToUpper().Contains("PAUSED"))) {
 					DisplayString += " *";
 				}
 			}
