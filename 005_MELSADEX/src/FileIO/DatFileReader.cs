@@ -71,7 +71,7 @@ namespace FileIO
                         for (int i = 0; i < headerItems.Length; i++)
                         {
                             //if the item begins with a quote and doesn't end with one, keep adding strings until we find the close quote
-                            if (headerItems[i][0] == '"' && headerItems[i][(headerItems[i].Length - 1)] != '"')
+                            if (headerItems[i].Length > 0 && headerItems[i][0] == '"' && headerItems[i][(headerItems[i].Length - 1)] != '"')
                             {
                                 // The split pieces are rejoined with the commas the split removed.
                                 string quoteItem = headerItems[i];
