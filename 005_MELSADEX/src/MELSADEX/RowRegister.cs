@@ -136,7 +136,7 @@ namespace MELSADEX
                 {
                     RowData tmp = JsonConvert.DeserializeObject<RowData>(jsonCfg[i].ToString());
 
-                    if ((tmp.InName != null) && (columnMap.ContainsKey(tmp.InName)))
+                    if ((initForPassthrough == true) && (tmp.InName != null) && (columnMap.ContainsKey(tmp.InName)))
                     {
                         //  Replace existing elements
                         outputBuffer[columnMap[tmp.InName]] = tmp;
@@ -257,7 +257,7 @@ namespace MELSADEX
         }
 
         /// <summary>
-        /// Items with a null "out" are omitted. Items with an empty "out" add only a comma.
+        /// Items with a null or empty "out" are omitted, as in the header.
         /// </summary>
         public string GetData()
         {
@@ -279,10 +279,6 @@ namespace MELSADEX
                         }
                         
                         retval += dataElement.Value;
-                    }
-                    else
-                    {
-                        retval += ",";
                     }
                 }
             }
