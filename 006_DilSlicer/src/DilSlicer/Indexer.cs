@@ -56,6 +56,8 @@ namespace DilSlicer
                                 // record's timestamp.
                                 if (!(num8 < timestamp))
                                 {
+                                    num2 = num7;
+                                    num4 = num7;
                                     break;
                                 }
                                 num2 = num7;
@@ -67,7 +69,8 @@ namespace DilSlicer
                     {
                         return num;
                     }
-                    // Reads the offset stored after the most recently read timestamp.
+                    // Reads the offset stored in the record at or just before the timestamp.
+                    fileStream.Seek((timestamp == num5 ? num4 : num2) + 8L, System.IO.SeekOrigin.Begin);
                     num = binaryReader.ReadInt64();
                 }
             }
