@@ -61,7 +61,7 @@ namespace DilSlicer
                     // and a maximum of 400, count is 400.
                     long count = fileLength - _posWas > _maxChunkSize ? _maxChunkSize : fileLength - _posWas;
                     long seek = _posWas + count;
-                    sourceStream.Seek(seek, SeekOrigin.Current);
+                    sourceStream.Seek(seek - 1, SeekOrigin.Current);
                     int read;
                     // Scans backwards from the window's end to the last '}', so a record cut off
                     // at the end is left for a later read.
@@ -75,7 +75,7 @@ namespace DilSlicer
 
                         sourceStream.Seek(-2, SeekOrigin.Current);
                     }
-                    count -= seek - sourceStream.Position - 1;
+                    count -= seek - sourceStream.Position;
                     
                     byte[] buff = new byte[count];
                     sourceStream.Position = _posWas;
