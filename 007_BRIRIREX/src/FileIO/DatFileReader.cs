@@ -65,7 +65,7 @@ namespace FileIO
                             dataHeader = new List<string>();
                             for(int i=0; i<headerItems.Length; i++)
                             {
-                                if((headerItems[i][0] == '"') && (headerItems[i][headerItems[i].Length-1] != '"'))
+                                if((headerItems[i].Length > 0) && (headerItems[i][0] == '"') && (headerItems[i][headerItems[i].Length-1] != '"'))
                                 {
                                         string item = headerItems[i];
                                         do
