@@ -84,7 +84,7 @@ namespace FileIO
 				try {
 					RowData rd = JsonConvert.DeserializeObject<RowData> (jsonCfg [i].ToString ());
 					// we are allowing the replacement of a header item's functionality.
-					if (rd.InName != null && headerItemDict.ContainsKey (rd.InName))
+					if (initForPassthrough && rd.InName != null && headerItemDict.ContainsKey (rd.InName))
 						outputBuffer [headerItemDict [rd.InName]] = rd;
 					else {
 						// Any other entry is appended. Its input index is found by scanning the
@@ -164,10 +164,9 @@ namespace FileIO
 						first = false;
 					line += item.Value;
 				}
-				// unused name will have empty value
+				// unused name has no output column
 				else
 				{
-					line += ",";
 				}
 			}
 			return line;
