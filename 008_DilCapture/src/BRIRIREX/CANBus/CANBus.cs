@@ -79,9 +79,9 @@ namespace BRIRIREX.CANBus
         /// </summary>
         private ConcurrentDictionary<PdoKey, IPdoTrigger> pdoTriggers;
         /// <summary>
-        /// Scratch fields shared by every SDO call, PDOHandler and the emergency task.
-        /// bytesReceived is passed by reference as the length for QD_ReadSDOEx. Each method reads
-        /// returnCode straight after its own native call.
+        /// Scratch fields shared by the other native calls, PDOHandler and the emergency task; the
+        /// two ReadSDO methods keep their own locals. Each method reads returnCode straight after
+        /// its own native call.
         /// </summary>
         UInt16 bytesReceived;
         UInt32 confirmationCode;
@@ -215,19 +215,21 @@ namespace BRIRIREX.CANBus
             // value that is returned is always 0.
             IntPtr dataPtr = IntPtr.Zero;
             T sdoReceived = default(T);
-            returnCode = 0;
+            Int16 readCode = 0;
+            UInt16 readLength = 0;
+            UInt32 readConf = 0;
             try
             {
                 Byte[] data = new Byte[256];
                 dataPtr = Marshal.AllocHGlobal(data.Length);
                 Marshal.Copy(data, 0, dataPtr, data.Length);
-                returnCode = QD_ReadSDOEx(boardHandle, node, 1, index, sub, ref bytesReceived, dataPtr, ref confirmationCode, out timestamp);
+                readCode = QD_ReadSDOEx(boardHandle, node, 1, index, sub, ref readLength, dataPtr, ref readConf, out timestamp);
 
-                if (returnCode != 0)
+                if (readCode != 0)
                 {
-                    ProcessException("QD_ReadSDO failed with " + DescribeReturnCode(returnCode, confirmationCode) + ", " + Describe(node, index, sub));
+                    ProcessException("QD_ReadSDO failed with " + DescribeReturnCode(readCode, readConf) + ", " + Describe(node, index, sub));
                 }
-                else if (Marshal.SizeOf(sdoReceived) < bytesReceived)
+                else if (Marshal.SizeOf(sdoReceived) < readLength)
                 {
                     ProcessException("QD_ReadSDO failed. Received data length greater than expected, " + Describe(node, index, sub));
                 }
@@ -241,7 +243,7 @@ namespace BRIRIREX.CANBus
                 Marshal.FreeHGlobal(dataPtr);
             }
             dataReceived = sdoReceived;
-            return returnCode;
+            return readCode;
         }
 
 
@@ -252,17 +254,19 @@ namespace BRIRIREX.CANBus
             // throws, so the returned code is always 0.
             IntPtr dataPtr = IntPtr.Zero;
             str = "";
-            returnCode = 0;
+            Int16 readCode = 0;
+            UInt16 readLength = 0;
+            UInt32 readConf = 0;
             try
             {
                 Byte[] data = new Byte[256];
                 dataPtr = Marshal.AllocHGlobal(data.Length);
                 Marshal.Copy(data, 0, dataPtr, data.Length);
-                returnCode = QD_ReadSDOEx(boardHandle, node, 1, index, sub, ref bytesReceived, dataPtr, ref confirmationCode, out timestamp);
+                readCode = QD_ReadSDOEx(boardHandle, node, 1, index, sub, ref readLength, dataPtr, ref readConf, out timestamp);
 
-                if (returnCode != 0)
+                if (readCode != 0)
                 {
-                    ProcessException("QD_ReadSDO failed with " + DescribeReturnCode(returnCode, confirmationCode) + ", " + Describe(node, index, sub));
+                    ProcessException("QD_ReadSDO failed with " + DescribeReturnCode(readCode, readConf) + ", " + Describe(node, index, sub));
                 }
                 else
                 {
@@ -273,7 +277,7 @@ namespace BRIRIREX.CANBus
             {
                 Marshal.FreeHGlobal(dataPtr);
             }
-            return returnCode;
+            return readCode;
         }
 
 
@@ -380,6 +384,13 @@ namespace BRIRIREX.CANBus
             // before releasing the board so the native library does not call PDOHandler with a
             // released handle.
             tokenSource.Cancel();
+            try
+            {
+                emergencyTask.Wait();
+            }
+            catch (AggregateException)
+            {
+            }
             ClearTriggers();
             QD_DefineCallbacks(boardHandle, null, null, null, null);
             QD_ReleaseBoard(boardHandle);
@@ -570,7 +581,7 @@ namespace BRIRIREX.CANBus
             emergencyString = emergencyStringDict[emergencyStringDictIdx];
             
             // then format it
-            FormatEmergMsg(node, msg, emergencyString);
+            FormatEmergMsg(node, msg, ref emergencyString);
             return (true);
         }
 
@@ -579,7 +590,7 @@ namespace BRIRIREX.CANBus
         /// and 2-3. ld, lu and lx take one 32-bit value from bytes 0-3, and f, g and e take one
         /// float from bytes 0-3. For example, bytes 34 12 CD AB are read as 0x1234 and 0xABCD.
         /// </summary>
-        private bool FormatEmergMsg(UInt16 node, EmergencyStruct emergency, EmergencyString emString)
+        private bool FormatEmergMsg(UInt16 node, EmergencyStruct emergency, ref EmergencyString emString)
         {
 
             // format the message
@@ -593,69 +604,69 @@ namespace BRIRIREX.CANBus
                 return (true);
             }
 
-            String msgType = (emString.message[msgIdx] == 'l') ?  emString.message.Substring(msgIdx, 2) : emString.message.Substring(msgIdx, 1);
+            String msgType = (msgIdx + 1 < emString.message.Length && emString.message[msgIdx + 1] == 'l') ?  emString.message.Substring(msgIdx + 1, Math.Min(2, emString.message.Length - msgIdx - 1)) : emString.message.Substring(msgIdx + 1, Math.Min(1, emString.message.Length - msgIdx - 1));
             if (msgType == "u")
             {
                 // two placeholders
-                emString.message.Insert(msgIdx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
-                msgIdx = emString.message.IndexOf("%", msgIdx + 1);
-                emString.message.Insert(msgIdx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
+                emString.message = emString.message.Insert(msgIdx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
+                msgIdx = emString.message.IndexOf("%", emString.message.IndexOf("%", msgIdx) + 1);
+                if (msgIdx >= 0) emString.message = emString.message.Insert(msgIdx, string.Format("{0:D}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
                 String new_str = "%u";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "d")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 0)));
-                msgIdx = emString.message.IndexOf("%", msgIdx + 1);
-                emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 2)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 0)));
+                msgIdx = emString.message.IndexOf("%", emString.message.IndexOf("%", msgIdx) + 1);
+                if (msgIdx >= 0) emString.message = emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToInt16(emergency.data.ToByteArray(), 2)));
                 String new_str = "%d";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "x")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
-                msgIdx = emString.message.IndexOf("%", msgIdx + 1);
-                emString.message.Insert(msgIdx, String.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 0)));
+                msgIdx = emString.message.IndexOf("%", emString.message.IndexOf("%", msgIdx) + 1);
+                if (msgIdx >= 0) emString.message = emString.message.Insert(msgIdx, String.Format("{0:X}", BitConverter.ToUInt16(emergency.data.ToByteArray(), 2)));
                 String new_str = "%x";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "ld")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
                 String new_str = "%ld";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "lu")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:D}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
                 String new_str = "%lu";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "lx")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:X}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:X}", BitConverter.ToUInt32(emergency.data.ToByteArray(), 0)));
                 String new_str = "%lx";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "f")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
                 String new_str = "%f";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "g")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:F}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
                 String new_str = "%g";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
             else if (msgType == "e")
             {
-                emString.message.Insert(msgIdx, String.Format("{0:E}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
+                emString.message = emString.message.Insert(msgIdx, String.Format("{0:E}", BitConverter.ToSingle(emergency.data.ToByteArray(), 0)));
                 String new_str = "%e";
-                emString.message.Replace(new_str, "");
+                emString.message = emString.message.Replace(new_str, "");
             }
-        emString.message = String.Format("Log message from node {0:D}: {0:G}", node, emString);
+        emString.message = String.Format("Log message from node {0:D}: {1:G}", node, emString.message);
 
         return (true);
         }
