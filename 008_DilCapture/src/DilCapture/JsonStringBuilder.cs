@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace DilCapture
 {
@@ -44,7 +45,7 @@ namespace DilCapture
             stringBuilder.Append("\":");
             if (typeof(string) == typeof(T))
             {
-                stringBuilder.Append("\"" + data + "\"");
+                stringBuilder.Append("\"" + EscapeJson(data as string) + "\"");
             }
             else if (IntegerTypes.Contains(typeof(T)))
             {
@@ -54,7 +55,7 @@ namespace DilCapture
             {
                 // "R" (round-trip) formatting keeps enough digits for a float or double to parse
                 // back to the same value.
-                stringBuilder.Append(String.Format("{0:R}", data));
+                stringBuilder.Append(String.Format(CultureInfo.InvariantCulture, typeof(T) == typeof(Decimal) ? "{0}" : "{0:R}", data));
             }
 
             init = false;
@@ -68,6 +69,23 @@ namespace DilCapture
             stringBuilder.Append("}");
 
             return stringBuilder.ToString();
+        }
+
+        private static string EscapeJson(string value)
+        {
+            if (value == null)
+                return "";
+            StringBuilder sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '"' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c < ' ')
+                    sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
         private StringBuilder stringBuilder;

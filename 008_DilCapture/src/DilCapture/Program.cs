@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Net.NetworkInformation;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Diagnostics;
 using System.Net.Sockets;
@@ -261,7 +262,7 @@ namespace DilCapture
                                     var time = theBus.GetTime();
                                     // Doubled braces are literal braces. For example:
                                     // {"last_timestamp" : 12.5, "acquisition_status" : "paused" }
-                                    response = $"{{\"last_timestamp\" : {time}, " +
+                                    response = $"{{\"last_timestamp\" : {time.ToString(CultureInfo.InvariantCulture)}, " +
                                         $"\"acquisition_status\" : \"{status.ToString()}\" }}";
                                     break;
                                 // AddData leaves the response empty, and the empty string is still
@@ -273,7 +274,7 @@ namespace DilCapture
                                         // The first and last characters (the payload's braces) are
                                         // dropped and a time member is put in front. For example,
                                         // {"a":1} at time 12.5 becomes {"time" : 12.5, "a":1 }.
-                                        theLogger.RecordData($"{{\"time\" : {logEntryTime}," +
+                                        theLogger.RecordData($"{{\"time\" : {logEntryTime.ToString(CultureInfo.InvariantCulture)}," +
                                             $" {portalString.Substring(1, portalString.Length - 2)} }}");
                                     } 
                                     else
