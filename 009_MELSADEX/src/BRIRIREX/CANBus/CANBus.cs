@@ -222,8 +222,8 @@ namespace BRIRIREX.CANBus
         private readonly ConfirmationCodeList confirmationList = new ConfirmationCodeList();
         readonly ushort boardHandle;
         /// <summary>
-        /// Results of the most recent native call. Every method writes them, including the PDO
-        /// callback.
+        /// Results of the most recent native call. The SDO and node check methods write them; the
+        /// PDO callback keeps its own local return code.
         /// </summary>
         short returnCode;
         uint confirmationCode;
@@ -440,7 +440,7 @@ namespace BRIRIREX.CANBus
             IntPtr Buf = System.IntPtr.Zero;
             double TimeStamp = 0;
 
-            returnCode = 0;
+            short returnCode = 0;
 
             // Runs on every callback from native code.
             if (boardHandle != 0)
