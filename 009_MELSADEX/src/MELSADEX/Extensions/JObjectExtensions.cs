@@ -26,7 +26,7 @@ namespace MELSADEX.Extensions
                 .Select(c => c.key).ToList();
 
             // Each JArray becomes an object[] of its element values.
-            jsonArrayKeys.ForEach(key => result[key] = ((JArray)(result[key])).Values().Select(x => ((JValue)x).Value).ToArray());
+            jsonArrayKeys.ForEach(key => result[key] = ((JArray)(result[key])).Select(x => x is JValue ? ((JValue)x).Value : x is JObject ? ToDictionary((JObject)x) : (object)x).ToArray());
 
             var jObjectKeys = result.Select(r => new { r, Key = r.Key })
                 .Select(c => new { value = c.r.Value, key = c.Key })
