@@ -75,6 +75,11 @@ namespace MELSADEX
                         {
                             break;
                         }
+                        if (fs.Position - 2 < posWas)
+                        {
+                            fs.Position = curPos - 1;
+                            break;
+                        }
                         fs.Seek(-2, SeekOrigin.Current);
                         
                     }
