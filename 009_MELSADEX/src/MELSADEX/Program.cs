@@ -234,7 +234,7 @@ namespace MELSADEX
                                 if (File.Exists(inputFile))
                                 {
                                     done = ! optimusPrime.ProcessNewDataChunk();
-                                    pipelineStatus = done ? PipeLineStatus.Running : PipeLineStatus.Complete;
+                                    pipelineStatus = done ? PipeLineStatus.Complete : PipeLineStatus.Running;
                                 }
                                 else
                                 {
