@@ -49,9 +49,10 @@ namespace MELSADEX
         public void InitRegister(string header, JArray jsonCfg, bool initForPassthrough)
         {
             headerItems = header.Split(',');
-            // Values are header column positions. In the passthrough loop the buffer index equals
-            // the header index because those items are added first.
+            // Values are header column positions. passSlots holds the buffer positions of
+            // passthrough items that a config entry may still replace.
             Dictionary<string, int> inNameDict = new Dictionary<string, int>();
+            Dictionary<string, int> passSlots = new Dictionary<string, int>();
             if (initForPassthrough)
             {
                 int numheader = headerItems.Length;
@@ -61,7 +62,8 @@ namespace MELSADEX
                     string genName = GenerateName(headeritem);
                     RowData pass = new RowData() { InName = headeritem, OutName = headeritem, Name = genName };
                     outputBuffer.Add(pass);
-                    inNameDict[pass.InName] = outputBuffer.Count - 1;
+                    inNameDict[pass.InName] = j;
+                    passSlots[pass.InName] = outputBuffer.Count - 1;
                 }
             }
 
@@ -71,9 +73,10 @@ namespace MELSADEX
                 try
                 {
                     RowData rowItem = JsonConvert.DeserializeObject<RowData>(jsonCfg[i].ToString());
-                    if ((rowItem.InName != null) && inNameDict.ContainsKey(rowItem.InName))
+                    if ((rowItem.InName != null) && passSlots.ContainsKey(rowItem.InName))
                     {
-                        outputBuffer[inNameDict[rowItem.InName]] = rowItem;
+                        outputBuffer[passSlots[rowItem.InName]] = rowItem;
+                        passSlots.Remove(rowItem.InName);
                     }
                     else
                     {
@@ -160,8 +163,8 @@ namespace MELSADEX
         }
 
         /// <summary>
-        /// Items with a null OutName are left out, and an empty OutName emits a bare comma.
-        /// Example: outs "a", "", "b" with values 1, x, 2 give "1,,2".
+        /// Items with a null or empty OutName are left out, as in the header.
+        /// Example: outs "a", "", "b" with values 1, x, 2 give "1,2".
         /// </summary>
         public string GetData()
         {
@@ -182,10 +185,6 @@ namespace MELSADEX
                             firstone = false;
                         }
                         outstring += item.Value;
-                    }
-                    else
-                    {
-                        outstring += ",";
                     }
                 }
             }
