@@ -57,6 +57,11 @@ namespace MELSADEX
             if(table_handle <0)
                 throw new InvalidTableHandleException("The file " + fileName + " does not exits.");
             int result = LoadCalTableFromFile(table_handle, fileName);
+            if (result != 0)
+            {
+                DeleteCalTable(table_handle);
+                throw new InvalidTableHandleException("The file " + fileName + " could not be loaded.");
+            }
         }
 
         /// <summary>
