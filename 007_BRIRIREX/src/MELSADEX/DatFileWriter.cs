@@ -59,18 +59,18 @@ namespace MELSADEX
                 }
                 datOut.Add("[Data]");
                 datOut.Add(DataHeader);
-                // The flag is cleared and the queue drained before writing, so if both attempts
-                // fail, a later call will not write these lines again.
-                initialWrite = false;
             }
-            while (dataOut.Count > 0)
-                datOut.Add(dataOut.Dequeue());
+            datOut.AddRange(dataOut);
             // There is one retry, and a second failure throws.
             bool success = TryWrite(datOut);
             if (!success)
                 success = TryWrite(datOut);
             if (!success)
                 throw new DatfileWriterWriteFailure("Failed to create file outstream. Could not write data to file.");
+            // The flag and the queue clear only after a write succeeds, so a later call writes a
+            // failed batch again.
+            initialWrite = false;
+            dataOut.Clear();
         }
 
 
