@@ -12,10 +12,10 @@ namespace Dilatometer.Tests
         public void DilCaptureStartedAsTheServerDoesWritesInstrumentAndBridgeRows()
         {
             var dir = Programs.NewWorkDir();
-            // The run's own instrument, already at 250 K.
+            // The run's own instrument, already at 250 K. A decimal-comma locale: the rows stay JSON.
             File.WriteAllText(Path.Combine(dir, "QDInstrument.state"), "tempSet 250\n");
             using (var process = Programs.Start("DilCapture.exe", "-port=33203 -output=\"out.sjson\" -errorLog=\"err.txt\" " +
-                "-d=\"dump.txt\" -mode=\"continuous\" -noPrompt", dir))
+                "-d=\"dump.txt\" -mode=\"continuous\" -noPrompt", dir, "de_DE.UTF-8"))
             try
             {
                 var status = JObject.Parse(Programs.Command(33203, "GetStatus", 20));

@@ -61,6 +61,12 @@ namespace Dilatometer.Tests
             Assert.Equal("1020,", rows[23].Substring(0, 5));
             Assert.Equal("1020.5,BEGIN:PARAMS", rows[24]);
             Assert.True(rows.Skip(27).Count(r => r.StartsWith("103")) > 5);
+
+            // A file that ends at a record's closing brace, with no line end: that record is read.
+            File.WriteAllText(Path.Combine(dir, "end.sjson"), string.Join("\n", records.Take(63)));
+            File.WriteAllText(Path.Combine(dir, "end.cfg"), "{\"view_name\":\"raw\",\"scans\":[{\"scan_start\":1005,\"scan_end\":1030,\"scan_header\":{}}],\"run_config\":{\"time_pad\":5}}");
+            Assert.Equal(0, Programs.Run("DilSlicer.exe", "-c=end.cfg -i=end.sjson -o=end.dat -d=dump2.txt -e=err2.txt -m=one-shot -noPrompt", dir));
+            Assert.StartsWith("1015.5,", DataRows(Path.Combine(dir, "end.dat")).Last());
         }
 
         [Theory]

@@ -107,6 +107,15 @@ namespace Dilatometer.Tests
             // pending: the capture process has exited.
             Assert.Equal("pending", WaitFor("pending", "running", "cleaning up"));
             Assert.True((double)JObject.Parse(server.GetMeasurementRegionProperties("T1"))["End Timestamp"] > 0);
+
+            // Aborted while it waits for its start temperature, a scan stops its capture with no
+            // end event and no region.
+            Assert.Equal("null", server.StartScanT("{\"Scan Name\":\"T2\",\"Start Temperature\":100,\"End Temperature\":99,\"Rate\":20}"));
+            WaitFor("waiting for temperature");
+            Assert.Equal("null", server.AbortMeasurement());
+            WaitFor("pending");
+            Assert.Equal("null", server.GetMeasurementRegionProperties("T2"));
+            Assert.Single(File.ReadAllLines(Path.Combine(root, "project", "raw", "data.sjson")), l => l.Contains("TEMPSCANEND"));
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Dilatometer.Tests
             return dir;
         }
 
-        public static Process Start(string exe, string args, string workDir)
+        public static Process Start(string exe, string args, string workDir, string locale = null)
         {
             var info = new ProcessStartInfo("mono", "\"" + Path.Combine(SystemDir, exe) + "\" " + args)
             {
@@ -41,6 +41,7 @@ namespace Dilatometer.Tests
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             // Each run gets its own simulated instrument (stubs/QDInstrument keeps its state there).
             info.EnvironmentVariables["QDINSTRUMENT_STATE"] = Path.Combine(workDir, "QDInstrument.state");
+            if (locale != null) info.EnvironmentVariables["LC_ALL"] = locale;
             var process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { };
             process.ErrorDataReceived += (s, e) => { };

@@ -50,6 +50,15 @@ namespace Dilatometer.Tests
 
             Assert.Contains("Time Stamp (sec),Comment,Temp (K),Dil (ppm),Scaled,Hot,Coeff", File.ReadAllLines(Path.Combine(dir, "out.dat")));
             Assert.Equal(new[] { "1001,,350,10,21,yes,3", "1002,,250,20,41,no,1.5" }, DataRows(Path.Combine(dir, "out.dat")).Skip(3));
+
+            // Without pass-through: two items read one column, and an item with an empty "out"
+            // has no column.
+            File.WriteAllText(Path.Combine(dir, "r.cfg"), "{\"params\":{\"init_for_passthrough\":false},\"register\":{\"row\":[" +
+                "{\"name\":\"a\",\"in\":\"Temp (K)\",\"out\":\"T\"},{\"name\":\"b\",\"in\":\"Temp (K)\",\"out\":\"\"},{\"name\":\"d\",\"in\":\"Dil (ppm)\",\"out\":\"D\"}]," +
+                "\"global\":[]},\"transform\":[\"sequence\"]}");
+            Assert.Equal(0, Programs.Run("MVTransform.exe", "-c=r.cfg -i=in.dat -o=r.dat -d=dump2.txt -e=err2.txt -m=one-shot -noPrompt", dir));
+            Assert.Contains("T,D", File.ReadAllLines(Path.Combine(dir, "r.dat")));
+            Assert.Equal(new[] { "350,10", "250,20" }, DataRows(Path.Combine(dir, "r.dat")).Skip(3));
         }
 
         [Fact]
