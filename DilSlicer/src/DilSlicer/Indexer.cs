@@ -20,61 +20,60 @@ namespace DilSlicer
 
         public long GetPositionForTimestamp(double timestamp)
         {
-            long num = 0;
+            long position = 0;
             if (System.IO.File.Exists(this.datFile) && System.IO.File.Exists(this.idxFile))
             {
                 // ReadWrite sharing lets the index be read while another process still has it open
                 // for writing.
                 using (System.IO.FileStream fileStream = System.IO.File.Open(this.idxFile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
-                    long num2 = 0L;
-                    fileStream.Seek(num2, System.IO.SeekOrigin.Begin);
+                    long low = 0L;
+                    fileStream.Seek(low, System.IO.SeekOrigin.Begin);
                     System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
-                    double num3 = binaryReader.ReadDouble();
+                    double firstTimestamp = binaryReader.ReadDouble();
                     // Each index record is 16 bytes, a double timestamp then a long offset, so
                     // this lands on the last record.
                     fileStream.Seek(-16L, System.IO.SeekOrigin.End);
-                    long num4 = fileStream.Position;
-                    double num5 = binaryReader.ReadDouble();
-                    long num6 = (num4 - num2) / 16L;
-                    if (timestamp >= num3 && timestamp <= num5)
+                    long high = fileStream.Position;
+                    double lastTimestamp = binaryReader.ReadDouble();
+                    long recordsBetween = (high - low) / 16L;
+                    if (timestamp >= firstTimestamp && timestamp <= lastTimestamp)
                     {
-                        while (num6 > 1L)
+                        while (recordsBetween > 1L)
                         {
-                            // Midpoint rounded down to a record boundary, e.g. num2 = 0 and num4 =
+                            // Midpoint rounded down to a record boundary, e.g. low = 0 and high =
                             // 160 give 80.
-                            long num7 = num2 + (num4 / 16L - num2 / 16L) / 2L * 16L;
-                            fileStream.Seek(num7, System.IO.SeekOrigin.Begin);
-                            double num8 = binaryReader.ReadDouble();
-                            if (num8 > timestamp)
+                            long mid = low + (high / 16L - low / 16L) / 2L * 16L;
+                            fileStream.Seek(mid, System.IO.SeekOrigin.Begin);
+                            double midTimestamp = binaryReader.ReadDouble();
+                            if (midTimestamp > timestamp)
                             {
-                                num4 = num7;
+                                high = mid;
                             }
                             else
                             {
-                                // An exact match ends the search with the reader just past this
-                                // record's timestamp.
-                                if (!(num8 < timestamp))
+                                // An exact match ends the search at this record.
+                                if (!(midTimestamp < timestamp))
                                 {
-                                    num2 = num7;
-                                    num4 = num7;
+                                    low = mid;
+                                    high = mid;
                                     break;
                                 }
-                                num2 = num7;
+                                low = mid;
                             }
-                            num6 = (num4 - num2) / 16L;
+                            recordsBetween = (high - low) / 16L;
                         }
                     }
                     else
                     {
-                        return num;
+                        return position;
                     }
                     // Reads the offset stored in the record at or just before the timestamp.
-                    fileStream.Seek((timestamp == num5 ? num4 : num2) + 8L, System.IO.SeekOrigin.Begin);
-                    num = binaryReader.ReadInt64();
+                    fileStream.Seek((timestamp == lastTimestamp ? high : low) + 8L, System.IO.SeekOrigin.Begin);
+                    position = binaryReader.ReadInt64();
                 }
             }
-            return num;
+            return position;
         }
     }
 }

@@ -74,26 +74,26 @@ namespace DilatometerOptionController
                         error = new DOCError("Missing data in table.", DOCError.ErrorSeverity.Fatal);
                         break;
                     }
-                    double num2;
+                    double indexValue;
                     // Rows whose index does not parse are skipped and do not take part in the
                     // ordering check.
-                    if (double.TryParse(values[interpolationColumn], out num2))
+                    if (double.TryParse(values[interpolationColumn], out indexValue))
                     {
                         // interpolation range is no length if there is a monotic descending run in the index.
-                        if (!double.IsNaN(lastValue) && num2 < lastValue)
+                        if (!double.IsNaN(lastValue) && indexValue < lastValue)
                         {
                             error = new DOCError("table index column must be monotic and increasing.", DOCError.ErrorSeverity.Fatal);
                             break;
                         }
-                        if (num2 < lowVal)
+                        if (indexValue < lowVal)
                         {
-                            lowVal = num2;
+                            lowVal = indexValue;
                         }
-                        if (num2 > highVal)
+                        if (indexValue > highVal)
                         {
-                            highVal = num2;
+                            highVal = indexValue;
                         }
-                        lastValue = num2;
+                        lastValue = indexValue;
                     }
                 }
                 // The task starts only after a full scan without error, so lowVal and highVal
