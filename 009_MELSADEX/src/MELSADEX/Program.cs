@@ -18,7 +18,7 @@ namespace MELSADEX
     /// </summary>
     class Program
     {
-        private static Transformer optimusPrime;
+        private static Transformer transformer;
         private static InfoLogger errorLogger;
         private static MELSADEXStatus status = MELSADEXStatus.StartingUp;
         private static PipeLineStatus pipelineStatus = PipeLineStatus.StartingUp;
@@ -223,7 +223,7 @@ namespace MELSADEX
                             if (MELSADEX.Program.runMode == RunMode.Continuous)
                             {
                                 if(File.Exists(inputFile))
-                                    pipelineStatus = optimusPrime.ProcessNewDataChunk() ? PipeLineStatus.Running : PipeLineStatus.Paused;
+                                    pipelineStatus = transformer.ProcessNewDataChunk() ? PipeLineStatus.Running : PipeLineStatus.Paused;
                                 else
                                     continue;
                             }
@@ -233,7 +233,7 @@ namespace MELSADEX
                                 // input file is missing.
                                 if (File.Exists(inputFile))
                                 {
-                                    done = ! optimusPrime.ProcessNewDataChunk();
+                                    done = ! transformer.ProcessNewDataChunk();
                                     pipelineStatus = done ? PipeLineStatus.Complete : PipeLineStatus.Running;
                                 }
                                 else
@@ -325,7 +325,7 @@ namespace MELSADEX
             {
                 // New registers on every call, so a refresh carries no values over from the
                 // previous configuration.
-                optimusPrime = new Transformer(thejson, reader, writer, errorLogger, new RowRegister(), new GlobalRegister());
+                transformer = new Transformer(thejson, reader, writer, errorLogger, new RowRegister(), new GlobalRegister());
             }
             catch (Exception ex)
             {

@@ -21,7 +21,7 @@ namespace MELSADEX
     {
         private static MELSADEXStatus status = MELSADEXStatus.starting_up;
         private static PipeLineStatus pipelineStatus = PipeLineStatus.starting_up;
-        private static Transformer optimusPrime;
+        private static Transformer transformer;
 
         private static BRIRIREX.Logger.InfoLogger errorLogger;
 
@@ -280,7 +280,7 @@ namespace MELSADEX
                                     {
                                         // True means more rows are waiting (lagging); false means
                                         // the transform has caught up with its input (tracking).
-                                        pipelineStatus = optimusPrime.ProcessNewDataChunk() ? (PipeLineStatus.lagging) : (PipeLineStatus.tracking);
+                                        pipelineStatus = transformer.ProcessNewDataChunk() ? (PipeLineStatus.lagging) : (PipeLineStatus.tracking);
 
                                         if (pipelineStatus == PipeLineStatus.tracking)
                                         {
@@ -303,7 +303,7 @@ namespace MELSADEX
                                     // the status lagging and calls it again on the next pass.
                                     if (File.Exists(inputFile))
                                     {
-                                        shutdown = !optimusPrime.ProcessNewDataChunk();
+                                        shutdown = !transformer.ProcessNewDataChunk();
                                         pipelineStatus = shutdown ? PipeLineStatus.complete : PipeLineStatus.lagging;
                                     }
                                     else
@@ -409,7 +409,7 @@ namespace MELSADEX
             {
                 // Fresh registers on every call, so a Refresh starts from the config and keeps
                 // nothing from the previous transformer.
-                optimusPrime = new Transformer(cfgData, inTextFile, outTextFile, errorLogger, new RowRegister(), new GlobalRegister());
+                transformer = new Transformer(cfgData, inTextFile, outTextFile, errorLogger, new RowRegister(), new GlobalRegister());
             }
             catch (Exception e)
             {
