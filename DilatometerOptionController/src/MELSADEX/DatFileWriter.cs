@@ -84,12 +84,13 @@ namespace MELSADEX
                 datOut.Add(this.DataHeader);
                 initialWrite = false;
             }
-            // The queue is drained into datOut. Written lines leave datOut, so the retry writes only the rest.
+            // The queue is drained into datOut. Written lines leave datOut, so the retry writes
+            // only the rest.
             while (dataOut.Count > 0)
                 datOut.Add(dataOut.Dequeue());
 
-            // One retry is made. If the first attempt opened the file it has cleared overwrite, so the retry
-            // appends rather than recreating the file.
+            // One retry is made. If the first attempt opened the file it has cleared overwrite, so
+            // the retry appends rather than recreating the file.
             bool success = TryWrite(datOut);
             if (!success)
                 success = TryWrite(datOut);

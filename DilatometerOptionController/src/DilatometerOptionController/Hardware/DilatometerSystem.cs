@@ -231,7 +231,8 @@ namespace DilatometerOptionController.Hardware
                     ops = DCSOperations.close;
                 }
 
-                // Returns after the service loop has run this request, or once the loop has ended, checking every 100 ms.
+                // Returns after the service loop has run this request, or once the loop has ended,
+                // checking every 100 ms.
                 while (!complete && !task.IsCompleted)
                     Thread.Sleep(100);
 

@@ -68,7 +68,8 @@ namespace DilatometerOptionController.Measurement
             else
             {
                 // A null status is retried once after 250 ms. If it is still null, the log is
-                // stopped and the token cancelled, and the method returns without closing the region.
+                // stopped and the token cancelled, and the method returns without closing the
+                // region.
                 AcquisitionStatus status = widgetComm.GetStatus();
                 if (status == null)
                 {
