@@ -31,6 +31,52 @@ namespace Dilatometer.Tests
             Assert.Contains("Time Stamp (sec),Comment,Temp (K),Dil median,Temp Rate (K/sec)", output);
             Assert.Equal(new[] { "1002.5,,300.5,11,0.2", "1007.5,,301.5,11,0.2", "1012.5,,302.5,11,0.2", "1017.5,,303.5,11,0.2" },
                 DataRows(Path.Combine(dir, "out.dat")));
+
+            // No comment column (the params check is off), and a time stamp placed after fewer
+            // outputs than its input position: each still gives its rows.
+            File.WriteAllText(Path.Combine(dir, "one.cfg"), "{\"params\":{\"output_interval_sec\":5},\"outputs\":[{\"out\":\"Temp (K)\",\"filter\":\"mean\"}]}");
+            foreach (var header in new[] { "[Data]\nTime Stamp (sec),Temp (K)", "DATATYPE,COMMENT,1\n[Data]\nComment,Temp (K),Dil (ppm),Time Stamp (sec)" })
+            {
+                var columns = header.Split('\n').Last().Split(',');
+                File.WriteAllText(Path.Combine(dir, "in2.dat"), "[Header]\n" + header + "\n" + string.Join("\n", Enumerable.Range(0, 21).Select(i => string.Join(",", columns.Select(c =>
+                    c == "Time Stamp (sec)" ? (1000 + i * 0.5).ToString() : c == "Temp (K)" ? (300 + 0.1 * i).ToString() : c == "Comment" ? "" : "1")))) + "\n");
+                Assert.Equal(0, Programs.Run("MVFilter.exe", "-c=one.cfg -i=in2.dat -o=out2.dat -d=dump2.txt -e=err2.txt -m=one-shot -noPrompt", dir));
+                var comment = columns[0] == "Comment";
+                Assert.Contains(comment ? "Comment,Temp (K),Time Stamp (sec)" : "Time Stamp (sec),Temp (K)", File.ReadAllLines(Path.Combine(dir, "out2.dat")));
+                Assert.Equal(comment ? new[] { ",300.5,1002.5", ",301.5,1007.5" } : new[] { "1002.5,300.5", "1007.5,301.5" }, DataRows(Path.Combine(dir, "out2.dat")));
+            }
+
+            // A setup that fails (two columns of one name) ends the run with the error logged.
+            File.WriteAllLines(Path.Combine(dir, "in3.dat"), new[] { "[Header]", "[Data]", "Time Stamp (sec),Temp (K),Temp (K)", "1000,300,300" });
+            Programs.Run("MVFilter.exe", "-c=one.cfg -i=in3.dat -o=out3.dat -d=dump3.txt -e=err3.txt -m=one-shot -noPrompt", dir);
+            Assert.Contains("Filter Widget initialization failed", File.ReadAllText(Path.Combine(dir, "err3.txt")));
+        }
+
+        [Fact]
+        public void MVFilterContinuousPassesAParamsSectionThatEndsInALaterRead()
+        {
+            var dir = Programs.NewWorkDir();
+            var input = Path.Combine(dir, "in.dat");
+            var rows = Enumerable.Range(0, 21).Select(i => (1000 + i * 0.5) + ",,300").ToList();
+            File.WriteAllText(input, "[Header]\nDATATYPE,TIME,1\nDATATYPE,COMMENT,2\n[Data]\nTime Stamp (sec),Comment,Temp (K)\n" +
+                string.Join("\n", rows.Take(11)) + "\n1005,BEGIN:PARAMS\n1005,gain=2\n");
+            File.WriteAllText(Path.Combine(dir, "f.cfg"), "{\"params\":{\"output_interval_sec\":5},\"outputs\":[{\"out\":\"Temp (K)\",\"filter\":\"mean\"}]}");
+            using (var process = Programs.Start("MVFilter.exe", "-port=33204 -c=f.cfg -i=in.dat -o=out.dat -d=dump.txt -e=err.txt -m=continuous -noPrompt", dir))
+            try
+            {
+                Programs.Command(33204, "GetStatus", 20);
+                for (var i = 0; i < 100 && !(File.Exists(Path.Combine(dir, "out.dat")) && DataRows(Path.Combine(dir, "out.dat")).Contains("1005,gain=2,")); i++)
+                    System.Threading.Thread.Sleep(200);
+                File.AppendAllText(input, "1005,END:PARAMS\n" + string.Join("\n", rows.Skip(11)) + "\n");
+                for (var i = 0; i < 100 && DataRows(Path.Combine(dir, "out.dat")).Length < 5; i++)
+                    System.Threading.Thread.Sleep(200);
+                Assert.Equal(new[] { "1002.5,,300", "1005,BEGIN:PARAMS,", "1005,gain=2,", "1005,END:PARAMS,", "1007.5,,300" }, DataRows(Path.Combine(dir, "out.dat")));
+                Assert.Equal("Aborting", Programs.Command(33204, "Abort"));
+            }
+            finally
+            {
+                if (!process.HasExited) process.Kill();
+            }
         }
 
         [Fact]

@@ -46,6 +46,12 @@ namespace GenericFilter
         private bool _initialized;
 
         /// <summary>
+        /// Kept between calls, so a params section whose END row comes in a later call is still
+        /// passed through.
+        /// </summary>
+        private bool _inParamsSection;
+
+        /// <summary>
         /// Set from the first buffered time stamp plus TimePad, so this starting value is never
         /// used for an output row.
         /// </summary>
@@ -320,8 +326,7 @@ namespace GenericFilter
 
         /// <summary>
         /// Moves an existing time stamp output, matched by input name, to its input position, or
-        /// inserts a MeanFilter output there. List.Insert throws if tIndex is greater than the
-        /// current number of outputs.
+        /// inserts a MeanFilter output there. A position past the last output places it last.
         /// </summary>
         private void HandleTimeStampOutput( int tIndex )
         {
@@ -334,7 +339,7 @@ namespace GenericFilter
                     // We need to reorder the list to match gen_column_data_file order
                     var outCol = _outColumns[tsFilterIndex];
                     _outColumns.RemoveAt( tsFilterIndex );
-                    _outColumns.Insert( tIndex, outCol );
+                    _outColumns.Insert( Math.Min( tIndex, _outColumns.Count ), outCol );
                 }
             }
             else
@@ -350,7 +355,7 @@ namespace GenericFilter
                 };
                 outputDef.Filter.AddParam( "time_range", _config.Params.OutputIntervalSeconds );
 
-                _outColumns.Insert( tIndex, outputDef );
+                _outColumns.Insert( Math.Min( tIndex, _outColumns.Count ), outputDef );
             }
         }
 
@@ -370,7 +375,7 @@ namespace GenericFilter
                     // We need to reorder the list to match gen_column_data_file order
                     var outCol = _outColumns[colFilterIndex];
                     _outColumns.RemoveAt( colFilterIndex );
-                    _outColumns.Insert( cIndex, outCol );
+                    _outColumns.Insert( Math.Min( cIndex, _outColumns.Count ), outCol );
                 }
             }
             else
@@ -386,7 +391,7 @@ namespace GenericFilter
                 };
                 outputDef.Filter.AddParam( "time_range", _config.Params.OutputIntervalSeconds );
 
-                _outColumns.Insert( cIndex, outputDef );
+                _outColumns.Insert( Math.Min( cIndex, _outColumns.Count ), outputDef );
             }
         }
  
@@ -409,8 +414,8 @@ namespace GenericFilter
         /// <summary>
         /// Processes buffered input lines for about one second at most, then flushes the output.
         /// Returns true while unread lines remain, so the caller can call again. The call that
-        /// initializes reads no data lines. Initialization errors are logged and rethrown; any
-        /// other exception is logged and swallowed.
+        /// initializes reads no data lines. Initialization errors, and any failure of that setup,
+        /// are logged and rethrown; any other exception is logged and swallowed.
         /// </summary>
         public bool ProcessNewData()
         {
@@ -420,14 +425,20 @@ namespace GenericFilter
             try
             {
                 _inFileReader.ReadFile();
-                // Params state is local to this call.
-                var inparamsSection = false;
 
                 while( _inFileReader.HasData() && ( DateTime.UtcNow - startTime ).TotalMilliseconds < timeLimitMs )
                 {
                     if( !_initialized )
                     {
-                        InitializeWidget();
+                        try
+                        {
+                            InitializeWidget();
+                        }
+                        catch( Exception e ) when ( !( e is InitializationException ) )
+                        {
+                            // A failed setup leaves half-filled state, so it is not tried again.
+                            throw new InitializationException( e.Message );
+                        }
                         _initialized = true;
                         // Leaves all data lines for the next call; HasData stays true so the
                         // caller comes back.
@@ -438,18 +449,18 @@ namespace GenericFilter
                     var dataList = dataLine.Split( new char[] {','} ).ToList();
 
 
-                    if( _config.Params.ParamSectionPassthrough )
+                    if( _config.Params.ParamSectionPassthrough && _useCommentColumn )
                     {
                         // Check for params section
-                        if( dataList[GetInputDataFileColumnIndex( _commentColName )] == "BEGIN:PARAMS" && !inparamsSection )
+                        if( dataList[GetInputDataFileColumnIndex( _commentColName )] == "BEGIN:PARAMS" && !_inParamsSection )
                         {
-                            inparamsSection = true;
+                            _inParamsSection = true;
                         }
                         else if( dataList[GetInputDataFileColumnIndex( _commentColName )] == "END:PARAMS" )
                         {
-                            if( inparamsSection )
+                            if( _inParamsSection )
                             {
-                                inparamsSection = false;
+                                _inParamsSection = false;
                                 // Skips filtering so the END row is written once, unfiltered.
                                 OutputUnfilteredRow( dataList );
                                 continue;
@@ -457,7 +468,7 @@ namespace GenericFilter
                         }
                     }
 
-                    if( inparamsSection )
+                    if( _inParamsSection )
                     {
                         OutputUnfilteredRow( dataList );
                     }
