@@ -204,6 +204,7 @@ namespace Dilatometer.Tests
                 Assert.Contains("End point is later", (string)server.Call(r => r.ValidateMeasurementRegionProperties(region("L", t0 + 2, t0 + 11)))[0]["Message"]);
                 Assert.Equal("R", server.Remote.SetMeasurementRegionProperties("", region("R", t0 + 3, t0 + 6)));
                 Assert.Null(server.Remote.SetMeasurementRegionProperties("", region("O", t0 + 5, t0 + 8)));
+                Assert.Null(server.Remote.SetMeasurementRegionProperties("", region("W", t0 + 2, t0 + 7)));
                 Assert.Equal(new[] { "R" }, server.Call(r => r.GetListOfMeasurementRegions()).ToObject<string[]>());
                 var saved = server.Call(r => r.GetMeasurementRegionProperties("R"));
                 Assert.Equal("S", (string)saved["Sample Properties ID"]);

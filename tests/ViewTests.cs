@@ -166,6 +166,20 @@ namespace Dilatometer.Tests
         }
 
         [Fact]
+        public void ReopenedViewTakesTheArchivedCalibrationItWasMadeWith()
+        {
+            Assert.Equal("V", server.SetViewProperties("", "{\"View Type\":\"Raw Dilation\",\"Offset Mode\":0,\"Offset\":0.0,\"Measure Region IDs\":[\"R1\"],\"Name\":\"V\"," + Cal + "}"));
+            Assert.Equal("null", server.SetCellCalibration(ServerTests.C1(3)));
+            Assert.Equal("null", server.SetProbeCalibration("{\"Serial Number\":\"P1\",\"Coax Capacitance\":2.0}"));
+            server.CloseProject();
+            Directory.SetLastWriteTime(project, new DateTime(2019, 1, 1));
+            server.OpenProject(project);
+            var view = JObject.Parse(server.GetViewProperties("V"));
+            Assert.Equal("C1/versions/calibration_20200102-030405.cfg", (string)view["Cell Calibration Table ID"]);
+            Assert.Equal("P1/versions/calibration_20200102-030405.cfg", (string)view["Probe Calibration Table ID"]);
+        }
+
+        [Fact]
         public void ViewOfMissingReferenceTableIsRefused()
         {
             var props = "{\"View Type\":\"Thermal Expansion\",\"Measure Region IDs\":[\"R1\"],\"Name\":\"TE\",\"Reference Table ID\":\"none.dat\"," + Cal + "}";

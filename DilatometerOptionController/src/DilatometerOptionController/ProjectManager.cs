@@ -536,14 +536,16 @@ namespace DilatometerOptionController
                     {
                         // Each region is treated as a closed range from start to end. It counts as
                         // overlapping when the new region's start or end falls inside an existing
-                        // region, so shared endpoints collide. Example: a new 100–200 against an
-                        // existing 200–300 is rejected because 200 <= 200. The region's own ID is
-                        // skipped so it can be edited in place. The break keeps it to at most one
-                        // overlap error per call.
+                        // region, or it holds an existing region, so shared endpoints collide.
+                        // Example: a new 100–200 against an existing 200–300 is rejected because
+                        // 200 <= 200. The region's own ID is skipped so it can be edited in place.
+                        // The break keeps it to at most one overlap error per call.
                         if ((region.startTimestamp >= rec.startTimestamp &&
                              region.startTimestamp <= rec.endTimestamp ||
                              region.endTimestamp >= rec.startTimestamp &&
-                             region.endTimestamp <= rec.endTimestamp))
+                             region.endTimestamp <= rec.endTimestamp ||
+                             region.startTimestamp <= rec.startTimestamp &&
+                             region.endTimestamp >= rec.endTimestamp))
                         {
                             errors.Add(new DOCError(
                                 "Region '" + region.name + "' is invalid. Measurement region cannot overlap existing " +
@@ -1103,7 +1105,7 @@ namespace DilatometerOptionController
                             }
                         }
                         // where there are other timestamped versions
-                        if (timestampedFiles.Count > 1)
+                        if (timestampedFiles.Count > 0)
                         {
                             timestampedFiles.Sort((d1, d2) => d1.CompareTo(d2));
                             timestampedFiles.Reverse();
@@ -1166,7 +1168,7 @@ namespace DilatometerOptionController
                             }
                         }
                         // where there are other timestamped versions
-                        if (timestampedFiles.Count > 1)
+                        if (timestampedFiles.Count > 0)
                         {
                             timestampedFiles.Sort((d1, d2) => d1.CompareTo(d2));
                             timestampedFiles.Reverse();

@@ -337,7 +337,7 @@ namespace DilatometerOptionController.Toolchains {
 
         /// <summary>
         /// Reads lines until one starts with "Startup Complete" or the pipe ends. It returns false
-        /// only when more than 5000 ms have passed by the time a read returns.
+        /// when more than 5000 ms have passed, also while a read still waits for a line.
         /// </summary>
         private bool WaitForStartComplete(AnonymousPipeServerStream pipeServer) {
             bool result = true;
@@ -347,8 +347,10 @@ namespace DilatometerOptionController.Toolchains {
                 watch.Start();
 
                 do {
-                    temp = sr.ReadLine();
-                    if (watch.ElapsedMilliseconds > startupTimeout_ms)
+                    var read = sr.ReadLineAsync();
+                    bool readDone = read.Wait(TimeSpan.FromMilliseconds(Math.Max(0, startupTimeout_ms - watch.ElapsedMilliseconds)));
+                    temp = readDone ? read.Result : null;
+                    if (watch.ElapsedMilliseconds > startupTimeout_ms || !readDone)
                         result = false;
                 }
                 while (temp != null && result && !temp.StartsWith("Startup Complete"));
