@@ -75,6 +75,12 @@ namespace Dilatometer.Tests
             Assert.Contains("DATATYPE,TIME,2", output);
             Assert.Contains("Comment,Time Stamp (sec),Sample Temp (K),A:Dil (ppm)", output);
             Assert.Equal(new[] { ",1000,300,1", "note,1001,301,", ",1002,302,2", ",1003,303," }, DataRows(Path.Combine(dir, "out.dat")));
+
+            // An empty comment output name leaves the comment column out.
+            File.WriteAllText(Path.Combine(dir, "m.cfg"), "{\"params\":{\"comment_output_name\":\"\"}}");
+            Programs.Run("MVMerge.exe", "-c=m.cfg -input1=a.dat -input2=b.dat -o=out.dat -d=dump.txt -e=err.txt -m=one-shot -noPrompt", dir);
+            Assert.Contains("Time Stamp (sec),A.Temp (K),A.Dil (ppm),B.Temp (K),B.Field (Oe)", File.ReadAllLines(Path.Combine(dir, "out.dat")));
+            Assert.Equal(new[] { "1000,300,1,,", "1001,,,301,10", "1002,302,2,,", "1003,,,303,20" }, DataRows(Path.Combine(dir, "out.dat")));
         }
 
         [Fact]

@@ -174,9 +174,13 @@ namespace MergeDat
                     foreach (string s in headerItems)
                     {
                         // The comment is tested first, so if both overrides name the same column,
-                        // it maps to the comment output.
+                        // it maps to the comment output. An empty comment output name leaves the
+                        // comment column out.
                         if (s == overrideComment)
-                            columnMap[i][s] = CommentColumnName;
+                        {
+                            if (CommentColumnName != "")
+                                columnMap[i][s] = CommentColumnName;
+                        }
                         else if(s == overrideTstamp)
                             columnMap[i][s] = TimestampColumnName;
                         else if(initForPassthrough)
@@ -251,17 +255,15 @@ namespace MergeDat
                 {
                     foreach (string col in cols.Values)
                     {
-                        // This reads the backing fields, which are filled by the constructor or by
-                        // the property getters called while building the column map.
-                        if ((col != timestampOutName) && (col != commentOutName))
+                        if ((col != TimestampColumnName) && (col != CommentColumnName))
                             headers.Add(col);
                     }
                 }
 
                 headerList = new List<string>();
-                if (commentOutName != "")
-                    headerList.Add(commentOutName);
-                headerList.Add(timestampOutName);
+                if (CommentColumnName != "")
+                    headerList.Add(CommentColumnName);
+                headerList.Add(TimestampColumnName);
                 headerList.AddRange(headers);
             }
             return headerList;
