@@ -206,8 +206,8 @@ namespace DilGui
                         // Timers and the remote connection are restored only when ShutdownDoc
                         // returns false.
                         vm.RestartTimers();
-                        this.CreateRemoteService();
                         this.InitializeChannelServices();
+                        this.CreateRemoteService();
                     }
                 }
                 catch (Exception ex)

@@ -26,7 +26,7 @@ namespace SocketComm
             mListener.Stop();
         }
 
-        public Interfaces.ISocketStream AcceptConnection()
+        public ISocketStream AcceptConnection()
         {
             // Blocks until a client connects.
             Socket socket = mListener.AcceptSocket();

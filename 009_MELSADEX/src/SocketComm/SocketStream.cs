@@ -3,7 +3,7 @@ using System.IO;
 
 namespace SocketComm
 {
-    public class SocketStream : Interfaces.ISocketStream
+    public class SocketStream : ISocketStream
     {
         private readonly Socket mSocket;
         private readonly Stream mStream;

@@ -466,8 +466,9 @@ namespace DilSlicer
             ModuleFeedbackMode result;
             try
             {
-                // A mode value that does not convert to the enum throws ArgumentException. During
-                // normal processing this drops only the current line, after it is logged.
+                // With no mode sample in the buffer this throws ArgumentException. During normal
+                // processing it is logged, and the output time stays queued until a mode sample
+                // arrives.
                 result = (ModuleFeedbackMode)mode.YofX(time).Value;
             }
             catch (Exception)
