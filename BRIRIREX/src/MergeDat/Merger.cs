@@ -94,7 +94,6 @@ namespace MergeDat
 					return false;
 			}
 
-			// Read before the header list, which uses the names these getters fill in.
 			string timestampName = initializer.TimestampColumnName;
 			string commentName = initializer.CommentColumnName;
 			List<string> header = initializer.ConstructHeaderList();
